@@ -67,22 +67,22 @@ public class BattleManager : MonoBehaviour {
 		// 循環参照があるので、ロードしても値を利用するものは、明示的にロードする
 
 		// DearExperience Table
-		DearExperienceTable.LoadDefault(forceRemote:false);
+		DearExperienceTable.LoadDefault(reload: false);
 
 		// Status Condition Table
-		Maiden.Status.BattleStatus.BattleStatusConditions conditions_table = Maiden.Status.BattleStatus.BattleStatusConditions.LoadDefault(forceRemote:false);
+		Maiden.Status.BattleStatus.BattleStatusConditions conditions_table = Maiden.Status.BattleStatus.BattleStatusConditions.LoadDefault(reload: false);
 
 		// Battle Script Entry
-		BattleScriptEntries battle_script_entries = BattleScriptEntries.LoadDefault(forceRemote:false);
+		BattleScriptEntries battle_script_entries = BattleScriptEntries.LoadDefault(reload: false);
 
 		// Character Skill
-		CharacterSkills character_skills = CharacterSkills.LoadDefault(forceRemote:false);
+		CharacterSkills character_skills = CharacterSkills.LoadDefault(reload: false);
 
 		// Character Normal Attack Skill
-		CharacterNormalAttackSkills character_normal_attack_skill = CharacterNormalAttackSkills.LoadDefault(forceRemote:false);
+		CharacterNormalAttackSkills character_normal_attack_skill = CharacterNormalAttackSkills.LoadDefault(reload: false);
 
 		// Enemy Normal Attack Skill
-		EnemyNormalAttackSkills enemy_normal_attack_skill = EnemyNormalAttackSkills.LoadDefault(forceRemote:false);
+		EnemyNormalAttackSkills enemy_normal_attack_skill = EnemyNormalAttackSkills.LoadDefault(reload: false);
 
 		// Character Skill Frequency Sets
 		FrequencySetsList character_skill_frequency_sets_list = new FrequencySetsList(status_arguments.character_skill_frequency_sets_list);
@@ -106,7 +106,7 @@ public class BattleManager : MonoBehaviour {
 		status.is_feather_battle = quest.IsFeatherQuest();
 
 		// ScriptStatusを生成
-		ScriptEntryFrequencySets script_entry_frequency_sets = ScriptEntryFrequencySets.LoadDefault(forceRemote: false);
+		ScriptEntryFrequencySets script_entry_frequency_sets = ScriptEntryFrequencySets.LoadDefault(reload: false);
 		ScriptStatus script = new ScriptStatus(
 			status,
 			battle_script_entries,
@@ -144,7 +144,7 @@ public class BattleManager : MonoBehaviour {
 		status.character = character;
 
 		// Enemyを取得
-		Enemies enemies = Enemies.LoadDefault(forceRemote: false);
+		Enemies enemies = Enemies.LoadDefault(reload: false);
 
 		List<Enemy> _enemies;
 		// A dear level of 1 or less runs the fixed tutorial lineup of three enemies instead of the
@@ -293,10 +293,10 @@ public class BattleManager : MonoBehaviour {
 		status.script.OnSE += (se, play_type) => {
 			switch(play_type) {
 				case ScriptStatus.SEPlayType.PlayOnce:
-					GameManager.thisInstance.soundManager.PlaySE(se, isLoop:false);
+					GameManager.thisInstance.soundManager.PlaySE(se, loop:false);
 					break;
 				case ScriptStatus.SEPlayType.PlayContinuous:
-					GameManager.thisInstance.soundManager.PlaySE(se, isLoop:true);
+					GameManager.thisInstance.soundManager.PlaySE(se, loop:true);
 					break;
 				case ScriptStatus.SEPlayType.Stop:
 					GameManager.thisInstance.soundManager.StopSE(se);
@@ -309,7 +309,7 @@ public class BattleManager : MonoBehaviour {
 			if(bgm == null || bgm == string.Empty) {
 				GameManager.thisInstance.soundManager.StopBGM();
 			} else {
-				GameManager.thisInstance.soundManager.PlayBGM(bgm, isLoop:true);
+				GameManager.thisInstance.soundManager.PlayBGM(bgm, loop:true);
 			}
 		};
 	}
@@ -368,12 +368,12 @@ public class BattleManager : MonoBehaviour {
 		// 敵全体にダメージ
 		if(Input.GetKey(KeyCode.F)) {
 			// Hits every enemy with 10000 in each attack type.
-			objBattleStatus.GetComponent<BattleStatus>().model.all_enemies.Attacked(physical_atk:10000, spell_atk:10000, dear_atk:10000);
+			objBattleStatus.GetComponent<BattleStatus>().model.all_enemies.Attacked(your_attack:10000, your_accuracy:10000, your_critical:10000);
 		}
 
 		// 自身にダメージ
 		if(Input.GetKey(KeyCode.R)) {
-			objBattleStatus.GetComponent<BattleStatus>().model.character.Attacked(physical_atk:10000, spell_atk:10000, dear_atk:10000);
+			objBattleStatus.GetComponent<BattleStatus>().model.character.Attacked(your_attack:10000, your_accuracy:10000, your_critical:10000);
 		}
 	}
 
@@ -466,7 +466,7 @@ public class BattleManager : MonoBehaviour {
 		// 残り処理を行い終えたら、戦闘シーンを終了させる
 		if(status.battle_result == Maiden.Status.BattleStatus.BattleResultType.Win) {
 			// 戦闘結果を保存
-			var script_entry_frequency_sets = ScriptEntryFrequencySets.LoadDefault(forceRemote:false);
+			var script_entry_frequency_sets = ScriptEntryFrequencySets.LoadDefault(reload: false);
 			// Read before Dispose below, which releases the model's links.
 			FrequencySetsList frequency_sets_list = status.character.skill.skill_frequency_sets_list;
 

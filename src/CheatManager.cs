@@ -4,7 +4,6 @@ using System.IO;
 using Maiden;
 using Maiden.Status;
 using Maiden.Status.Master;
-using Extensions;
 
 /// <summary>
 /// Handlers for the test screen. Each pattern button loads one of three JSON presets, and the go

@@ -2,7 +2,6 @@ using UnityEngine;
 using MiniJSON;
 using Maiden;
 using Maiden.Status;
-using Maiden.Status.BattleStatus;
 using Maiden.Status.Master;
 using Maiden.Script;
 using Maiden.Skill;

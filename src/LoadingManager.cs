@@ -3,7 +3,7 @@ using Maiden.Dear;
 using Maiden.Quest;
 using Maiden.Script;
 using Maiden.Skill;
-using Maiden.Status.BattleStatus;
+using BattleStatusConditions = Maiden.Status.BattleStatus.BattleStatusConditions;
 using Maiden.Status.Master;
 using MiniJSON;
 using System.Collections.Generic;

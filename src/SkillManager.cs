@@ -3,10 +3,9 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Maiden.Skill;
-using Maiden.Skill.SkillEffect;
+using static Maiden.Skill.SkillEffect;
 using Maiden.Status;
-using Maiden.Status.BattleStatus;
-using Maiden.Status.BattleStatus.BattleCalculation;
+using static Maiden.Status.BattleStatus.BattleCalculation;
 
 /// <summary>
 /// Plays skill effects, floating numbers, SP drops and hit sounds for a battle by subscribing to
@@ -26,7 +25,7 @@ public class SkillManager : MonoBehaviour
 	Dictionary<string,Vector3> EnemyEffectPositions = new Dictionary<string, Vector3>();
 
 	SkillEffectResourcePackage skillEffects;
-	BattleStatus modelBattleStatus;
+	Maiden.Status.BattleStatus modelBattleStatus;
 
 	// Use this for initialization
 	void Start ()
@@ -120,7 +119,7 @@ public class SkillManager : MonoBehaviour
 	/// </summary>
 	public void createDropSP( SkillEffectExecuter executer ,Vector3 position )
 	{
-		if( executer.effect.type.target==BattleStatus.ChildType.all_enemies || executer.effect.type.target==BattleStatus.ChildType.enemy )
+		if( executer.effect.type.target==Maiden.Status.BattleStatus.ChildType.all_enemies || executer.effect.type.target==Maiden.Status.BattleStatus.ChildType.enemy )
 		{
 			GameObject DamageEffectEntity = Resources.Load("Skills/DropSP" ) as GameObject;
 			GameObject DamageEffect = Instantiate(DamageEffectEntity) as GameObject;
@@ -275,7 +274,7 @@ public class SkillManager : MonoBehaviour
 
 				// Only effects on the character show the changed value, drawn in blue at the
 				// character's position.
-				if(executer.effect.type.target==BattleStatus.ChildType.character)
+				if(executer.effect.type.target==Maiden.Status.BattleStatus.ChildType.character)
 				{
 					GameObject DamageEffectEntity = Resources.Load("Skills/DamageEffect" ) as GameObject;
 					GameObject DamageEffect = Instantiate(DamageEffectEntity) as GameObject;
@@ -417,9 +416,9 @@ public class SkillManager : MonoBehaviour
 	{
 		switch(executer.effect.type.target)
 		{
-		case BattleStatus.ChildType.character:
+		case Maiden.Status.BattleStatus.ChildType.character:
 			return ObjCharcterPosBase.transform.position;
-		case BattleStatus.ChildType.enemy:
+		case Maiden.Status.BattleStatus.ChildType.enemy:
 			return EnemyEffectPositions[modelBattleStatus.character.target];
 		default:
 			return Vector3.zero;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Maiden;  // Maiden.DataHandlerからJSONを読み込むのに使う
 using System;   // ソートの関数に使う
-using Extensions;
 
 
 //

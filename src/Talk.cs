@@ -10,7 +10,7 @@ public class Talk : MonoBehaviour {
 
 	public GameObject objBattleStatus;
     public GameObject objTalkManager;
-	BattleStatus modelBattleStatus;
+	Maiden.Status.BattleStatus modelBattleStatus;
 
 	// Use this for initialization
 	void Start () 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using MoonSharp.Interpreter;
 using Maiden.Script;
-using Maiden.Attribute;
 using System.Linq;
 
 namespace Maiden {

@@ -49,50 +49,50 @@ namespace Maiden
                 { "会話履歴", (Func<int, Script.ScriptEntryElementID>)((int index) => ((StatusWithScript)status).script.History(index)) },
 
                 // 現在のスキルを次のスキルに更新する
-                { "スキル入れ替え", (Action)(() => ((BattleStatus)status).character.NextSkills()) },
+                { "スキル入れ替え", (Action)(() => ((Status.BattleStatus)status).character.NextSkills()) },
 
                 // スキル名を返す
-                { "スキル名", (Func<int, string>)((int index) => ((BattleStatus)status).character.skill.current_skills[index].name) },
+                { "スキル名", (Func<int, string>)((int index) => ((Status.BattleStatus)status).character.skill.current_skills[index].name) },
 
                 // スキル発動会話IDを得る
-                { "スキル発動会話", (Func<int, string>)((int index) => "スキル発動-" + ((BattleStatus)status).character.skill.current_skills[index].name) },
+                { "スキル発動会話", (Func<int, string>)((int index) => "スキル発動-" + ((Status.BattleStatus)status).character.skill.current_skills[index].name) },
 
                 // スキル説明会話IDを得る
-                { "スキル説明会話", (Func<int, string>)((int index) => "スキル説明-" + ((BattleStatus)status).character.skill.current_skills[index].name) },
+                { "スキル説明会話", (Func<int, string>)((int index) => "スキル説明-" + ((Status.BattleStatus)status).character.skill.current_skills[index].name) },
 
                 // スキルの数を数える
-                { "スキル数", (Func<int>)(() => ((BattleStatus)status).character.skill.current_skills.Count) },
+                { "スキル数", (Func<int>)(() => ((Status.BattleStatus)status).character.skill.current_skills.Count) },
 
                 /* 先出し出力 */
 
                 // ターゲットを設定する
-                { "敵", (Action<object>)((object enemy_id) => after_execs.Add(() => ((BattleStatus)status).character.SetTarget(enemy_id))) },
+                { "敵", (Action<object>)((object enemy_id) => after_execs.Add(() => ((Status.BattleStatus)status).character.SetTarget(enemy_id))) },
 
                 // ターゲットを絶対的に設定する
-                { "敵絶対", (Action<object>)((object enemy_id) => after_execs.Add(() => ((BattleStatus)status).character.SetTarget(enemy_id, true))) },
+                { "敵絶対", (Action<object>)((object enemy_id) => after_execs.Add(() => ((Status.BattleStatus)status).character.SetTarget(enemy_id, true))) },
 
                 // スキルを発動する
-                { "スキル", (Action<string>)((string skill_id) => after_execs.Add(() => ((BattleStatus)status).character.skill.RunSkill(((BattleStatus)status).character.skill.skills[skill_id], ((BattleStatus)status).character.target))) },
+                { "スキル", (Action<string>)((string skill_id) => after_execs.Add(() => ((Status.BattleStatus)status).character.skill.RunSkill(((Status.BattleStatus)status).character.skill.skills[skill_id], ((Status.BattleStatus)status).character.target))) },
 
                 // 現在実行しているスキルをキャンセルする
-                { "スキルキャンセル", (Action)(() => after_execs.Add(() => ((BattleStatus)status).character.skill.AbortCurrentSkill())) },
+                { "スキルキャンセル", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).character.skill.AbortCurrentSkill())) },
 
                 { "メイデンスキル発動可能", (Action)(() => after_execs.Add(() => {})) },
 
                 // 敵のスキルを発動を全てキャンセルする
-                { "全敵スキルキャンセル", (Action)(() => after_execs.Add(() => ((BattleStatus)status).enemies.Values.ToList().ForEach(enemy => enemy.normal_attack_skill.AbortCurrentSkill()))) },
+                { "全敵スキルキャンセル", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).enemies.Values.ToList().ForEach(enemy => enemy.normal_attack_skill.AbortCurrentSkill()))) },
 
                 // バフを付与する
-                { "バフ", (Action)(() => after_execs.Add(() => ((BattleStatus)status).character.Buff())) },
+                { "バフ", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).character.Buff())) },
 
                 // デバフを付与する
-                { "デバフ", (Action)(() => after_execs.Add(() => ((BattleStatus)status).character.Debuff())) },
+                { "デバフ", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).character.Debuff())) },
 
                 // メイデンの通常攻撃を実行する
-                { "通常攻撃", (Action)(() => after_execs.Add(() => ((BattleStatus)status).character.normal_attack_skill.RunSkill(((BattleStatus)status).character.target))) },
+                { "通常攻撃", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).character.normal_attack_skill.RunSkill(((Status.BattleStatus)status).character.target))) },
 
                 // ターゲットの敵の通常攻撃を実行する
-                { "敵攻撃", (Action)(() => after_execs.Add(() => ((BattleStatus)status).enemies[((BattleStatus)status).character.target].normal_attack_skill.RunSkill())) },
+                { "敵攻撃", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).enemies[((Status.BattleStatus)status).character.target].normal_attack_skill.RunSkill())) },
 
                 // 1番目の敵の通常攻撃を実行する
                 { "敵1攻撃", (Action)(() => after_execs.Add(() =>
@@ -100,7 +100,7 @@ namespace Maiden
                         // Enemies are keyed by the strings "1", "2" and "3". A missing key throws
                         // KeyNotFoundException, while a knocked-out enemy is skipped without
                         // error.
-                        var enemy = ((BattleStatus)status).enemies["1"];
+                        var enemy = ((Status.BattleStatus)status).enemies["1"];
                         if (!enemy.knocked_out) enemy.normal_attack_skill.RunSkill();
                     }
                 )) },
@@ -108,7 +108,7 @@ namespace Maiden
                 // 2番目の敵の通常攻撃を実行する
                 { "敵2攻撃", (Action)(() => after_execs.Add(() =>
                     {
-                        var enemy = ((BattleStatus)status).enemies["2"];
+                        var enemy = ((Status.BattleStatus)status).enemies["2"];
                         if (!enemy.knocked_out) enemy.normal_attack_skill.RunSkill();
                     }
                 )) },
@@ -116,7 +116,7 @@ namespace Maiden
                 // 3番目の敵の通常攻撃を実行する
                 { "敵3攻撃", (Action)(() => after_execs.Add(() =>
                     {
-                        var enemy = ((BattleStatus)status).enemies["3"];
+                        var enemy = ((Status.BattleStatus)status).enemies["3"];
                         if (!enemy.knocked_out) enemy.normal_attack_skill.RunSkill();
                     }
                 )) },
@@ -126,7 +126,7 @@ namespace Maiden
                     {
                         // FrequencySet returns null when none of its conditions is active, and the
                         // command then answers false.
-                        var fset = ((BattleStatus)status).script.frequency_sets.FrequencySet(status);
+                        var fset = ((Status.BattleStatus)status).script.frequency_sets.FrequencySet(status);
                         // On a tie only the first entry holding the maximum, in enumeration order,
                         // counts as most frequent. For example, with counts a:3 and b:3, only the
                         // entry that enumerates first answers true.
@@ -181,13 +181,13 @@ namespace Maiden
 
 
                 // ターンを進める
-                { "ターン開始", (Action)(() => after_execs.Add(() => ((BattleStatus)status).turn++)) },
+                { "ターン開始", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).turn++)) },
 
                 // メイデンの気持ちを進める
-                { "気分アップ", (Action)(() => after_execs.Add(() => ((BattleStatus)status).character.SentimentUp())) },
+                { "気分アップ", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).character.SentimentUp())) },
 
                 // メイデンの気持ちを低下させる
-                { "気分ダウン", (Action)(() => after_execs.Add(() => ((BattleStatus)status).character.SentimentDown())) },
+                { "気分ダウン", (Action)(() => after_execs.Add(() => ((Status.BattleStatus)status).character.SentimentDown())) },
 
                 // 条件が有効かを判定する
                 { "条件有効", (Func<string, bool>)((string condition_name) => ((StatusWithCondition)status).conditions[condition_name].IsActive(status)) },

@@ -1,7 +1,5 @@
 using Maiden.Status;
-using Maiden.Battle.Skill;
 using Maiden.Script;
-using Maybe;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Maiden.Status;
-using Maiden.Attribute;
 
 namespace Maiden.Condition {
     public class StatusCondition {

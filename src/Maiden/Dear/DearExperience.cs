@@ -1,5 +1,4 @@
 using UnityEngine;
-using Maiden.Attribute;
 using System;
 
 namespace Maiden.Dear {

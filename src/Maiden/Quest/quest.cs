@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Maiden.Status.Master;
-using Maiden.Status.Mutable;
 
 namespace Maiden.Quest {
     public class Quest

@@ -9,13 +9,13 @@ namespace Maiden.Script
     /// <summary>
     /// トーク管理、スキル発動など、特殊処理をシグナルで通知する
     /// </summary>
-    public class ScriptExecuter : IObservable<TimeSpan>
+    public class ScriptExecuter : UniRx.IObservable<TimeSpan>
     {
         string id;
         ScriptEntry entry;
         ScriptEntryElement element;
         StatusWithRandom status;
-        IObservable<TimeSpan> session;
+        UniRx.IObservable<TimeSpan> session;
         bool prevent_execute = false;
 
         object skill_trigger_id = null;

@@ -47,7 +47,7 @@ namespace Maiden.Skill
 		public int sp { get; private set; }
 		public List<SkillEffect> effects { get; private set; }
 
-		public SkillExecuter GetExecuter(BattleStatus status, object flag = null)
+		public SkillExecuter GetExecuter(Status.BattleStatus status, object flag = null)
 		{
 			return new SkillExecuter(this, status, flag);
 		}
@@ -57,7 +57,7 @@ namespace Maiden.Skill
 		/// </summary>
 		public bool HasAllEnemiesTarget()
 		{
-			return this.effects.Any(effect => effect.type.target == BattleStatus.ChildType.all_enemies);
+			return this.effects.Any(effect => effect.type.target == Status.BattleStatus.ChildType.all_enemies);
 		}
 
 		public override string ToString()

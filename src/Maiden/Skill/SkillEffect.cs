@@ -372,6 +372,31 @@ namespace Maiden.Skill
         {
             private Dictionary<string, object> bias;
 
+            /// <summary>
+            /// The opponent of the target attacks it; flag is the enemy id on either side. "bias"
+            /// is optional and maps 攻撃力, 命中力 or 会心力 to a multiplier; a missing one is 1.
+            /// </summary>
+            public Attack(SkillEffectType type, Maiden.Status.BattleStatus.ChildType target, Dictionary<string, object> skilleffect) :
+                base(type, Convert.ToDecimal(skilleffect["delay"]), target, (Maiden.Status.BattleStatus status, Maiden.Status.BattleStatus.ChildType value, object flag, SkillEffect effect) =>
+                {
+                    var attack = (Attack)effect;
+                    var me = (Maiden.Status.BattleStatus.Combatant)status.child(Maiden.Status.BattleStatus.Opponent(value), (string)flag);
+                    var you = status.child(value, (string)flag);
+                    if (you is Maiden.Status.BattleStatus.Combatants)
+                    {
+                        return me.AttackTo((Maiden.Status.BattleStatus.Combatants)you, attack.Bias("攻撃力"), attack.Bias("命中力"), attack.Bias("会心力"));
+                    }
+                    return me.AttackTo((Maiden.Status.BattleStatus.Combatant)you, attack.Bias("攻撃力"), attack.Bias("命中力"), attack.Bias("会心力"));
+                })
+            {
+                this.bias = skilleffect.ContainsKey("bias") ? (Dictionary<string, object>)skilleffect["bias"] : null;
+            }
+
+            private decimal Bias(string key)
+            {
+                return (bias != null && bias.ContainsKey(key)) ? Convert.ToDecimal(bias[key]) : 1;
+            }
+
             public override string ToString()
             {
                 var bias_message = string.Empty;

@@ -96,7 +96,7 @@ namespace Maiden.Skill
 			var choiced_skill_ids = new HashSet<string>();
 			// Affection divided by ten picks the cutoff; for example affection 35 picks index 3,
 			// giving 5. Affection of 110 or more would index past the table.
-			var use_until = new[]{15, 7, 6, 5, 4, 3, 2, 2, 2, 2, 2}[Master.Character.LoadDefault(false).dear / 10];
+			var use_until = new[]{15, 7, 6, 5, 4, 3, 2, 2, 2, 2, 2}[Status.Master.Character.LoadDefault(false).dear / 10];
 
 			return skill_frequency_sets_list.Select((skill_frequency_sets, index) => {
 				// Only the first slot's weights are binarized by the affection cutoff; later slots

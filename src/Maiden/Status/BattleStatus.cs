@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Maiden.Condition;
-using Maiden.Text;
-using Maiden.Bool;
 using Maiden.Status.SpecificStatus;
 
 namespace Maiden.Status

@@ -7,6 +7,17 @@ namespace Maiden.Status.Master
 {
     public partial class Character : StatusHandler
     {
+        public Character(StatusBase status, Dictionary<string,object> initial_status)
+            : base(status, initial_status)
+        {
+            // Scoped to the loaded keys plus the saved and derived ones, so Raw() on a store
+            // shared with the battle status gives only this character's values.
+            scoped_keys = new HashSet<string>(ScopeKeys(
+                (initial_status ?? new Dictionary<string, object>()).Keys.Concat(
+                    new[] { "親愛度", "親愛度経験値", "ミニストーリー進行度", "ユーザー名" })));
+            SetOnChanges();
+            SetInitials();
+        }
         public Character(StatusBase status, object initial_status)
             : this(status, (Dictionary<string,object>)initial_status) {}
         public Character(object initial_status)
