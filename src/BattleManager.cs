@@ -545,7 +545,7 @@ public class BattleManager : MonoBehaviour {
 
 		// 編集したFrequencySetsを保存
 		DataHandler.PutFromObject(
-			"script_entry_command_used_frequency_sets",
+			"script_entry_frequency_sets.json",
 			(current_battle_frequency_sets + battle_result.script_entry_frequency_sets).Raw(),
 			"persistentDataPath"
 		);

@@ -126,7 +126,7 @@ public class LoadingManager : MonoBehaviour
             DataHandler.GetToObject("enemy_normal_attack_skill_frequency_sets.json"), 1).ToList();
 
         //スクリプトの基本集合のロード
-        ScriptEntryFrequencySets.LoadDefault();
+        ScriptEntryFrequencySets.LoadDefault(reload: true);
 
         //スクリプトの基本集合と特定発生集合のインスタンスの一括生成
         CharacterNormalAttackSkills.LoadDefault();

@@ -83,9 +83,9 @@ namespace Maiden
                     var yset = y[condition_name];
                     // At least one side is non-null here, because every name comes from x or y.
                     if (xset == null)
-                        return new FrequencySet(yset);
+                        return new FrequencySet(yset.condition_name, new Dictionary<string, int>(yset));
                     else if (yset == null)
-                        return new FrequencySet(xset);
+                        return new FrequencySet(xset.condition_name, new Dictionary<string, int>(xset));
                     else
                         return xset + yset;
                 }).ToList());

@@ -24,7 +24,7 @@ namespace UnityEngine
 
         /// <summary>Timers of UniRx run here, on the main thread, advanced by each frame's time.</summary>
         public static HistoricalScheduler MainThreadScheduler { get; private set; } = new HistoricalScheduler();
-        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed).ToList(); } }
+        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed && !o.asset).ToList(); } }
 
         public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
         public static void RegisterPrefab(string path, Func<GameObject> builder) { prefabs[path] = builder; Resources.cache.Remove(path); }
@@ -36,7 +36,7 @@ namespace UnityEngine
         public static void Reset()
         {
             objects.Clear(); scenes.Clear(); prefabs.Clear(); destroyQueue.Clear(); Resources.cache.Clear();
-            nextKeys.Clear(); keys.Clear(); pendingScene = null; pendingAwake = null;
+            nextKeys.Clear(); keys.Clear(); pendingScene = null; pendingAwake = null; Errors.Clear();
             Application.loadedLevelName = ""; Time.frameCount = 0; Time.time = 0;
             MainThreadScheduler = new HistoricalScheduler();
         }
@@ -52,7 +52,11 @@ namespace UnityEngine
             Time.time += FrameSeconds;
             foreach (var b in Live<MonoBehaviour>().Where(b => !b.started)) { if (Runs(b) && !b.started) { b.started = true; Call(b, "Start"); } }
             foreach (var b in Live<MonoBehaviour>().Where(b => b.started)) { if (Runs(b)) Call(b, "Update"); }
-            MainThreadScheduler.AdvanceBy(TimeSpan.FromSeconds(FrameSeconds));
+            var until = MainThreadScheduler.Now + TimeSpan.FromSeconds(FrameSeconds);
+            while (MainThreadScheduler.Now < until)
+            {
+                try { MainThreadScheduler.AdvanceTo(until); } catch (Exception e) { MainThreadScheduler.Stop(); LogException(e); }
+            }
             EndOfFrame();
             keys.Clear();
         }
@@ -128,7 +132,15 @@ namespace UnityEngine
             var m = FindMethod(c.GetType(), method);
             if (m == null) return;
             try { m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { null }); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            catch (TargetInvocationException e) { LogException(e.InnerException); }
+        }
+
+        /// <summary>As in Unity, an exception in a script is logged and the frame goes on; tests read Errors.</summary>
+        public static readonly List<Exception> Errors = new List<Exception>();
+        static void LogException(Exception e)
+        {
+            Errors.Add(e);
+            Console.Error.WriteLine(e);
         }
 
         internal static void QueueDestroy(Object o) { destroyQueue.Add(o); }
