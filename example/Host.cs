@@ -52,6 +52,11 @@ public static class Host
 	public static void Start(string persistentDataPath = null)
 	{
 		Engine.Reset();
+		// MoonSharp looks for Unity's own script loader once and prints why it can't use it: keep that off the screen.
+		var screen = Console.Out;
+		Console.SetOut(Console.Error);
+		MoonSharp.Interpreter.Script.DefaultOptions.ToString();
+		Console.SetOut(screen);
 		if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
 		Scenes.Register();
 		Application.LoadLevel("Scene_Title");

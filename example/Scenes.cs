@@ -18,6 +18,7 @@ public static class Scenes
 		Engine.RegisterScene("Scene_Battle", Battle);
 		Engine.RegisterScene("Scene_Result", Result);
 		Engine.RegisterScene("Scene_Cheat", Cheat);
+		StoryScenes.Register();
 		Engine.RegisterPrefab("Common/Tutorial", Tutorial);
 		Engine.RegisterPrefab("BattleScene/Prefab/TalkNextSprite", () => Image("TalkNextSprite", null));
 		Engine.RegisterPrefab("BattleScene/Prefab/BattleStatusEffect", () => { var o = Obj("BattleStatusEffect"); o.AddComponent<Canvas>(); Image("Image", o); return o; });

@@ -18,7 +18,6 @@ public class iTween : MonoBehaviour
     float time;
     float elapsed;
     bool started;
-    bool done;
     Vector3 from;
     Vector3 to;
 
@@ -106,7 +105,6 @@ public class iTween : MonoBehaviour
 
     void Update()
     {
-        if (done) return;
         elapsed += Time.deltaTime;
         if (elapsed < delay) return;
         if (!started)
@@ -121,13 +119,11 @@ public class iTween : MonoBehaviour
             return;
         }
         Current = to;
-        done = true;
         string method = args["oncomplete"] as string;
         if (method != null)
         {
             GameObject target = args.Contains("oncompletetarget") ? (GameObject)args["oncompletetarget"] : gameObject;
-            if (args.Contains("oncompleteparams")) target.SendMessage(method, args["oncompleteparams"]);
-            else target.SendMessage(method);
+            target.SendMessage(method, args["oncompleteparams"]);
         }
         Destroy(this);
     }

@@ -52,8 +52,11 @@ namespace UnityEngine
         public string text { get; private set; }
     }
 
-    /// <summary>A blank placeholder sound.</summary>
-    public class AudioClip : Object { }
+    /// <summary>A blank placeholder sound, one second long.</summary>
+    public class AudioClip : Object
+    {
+        public float length { get { return 1f; } }
+    }
 
     public class Renderer : Component
     {
@@ -77,9 +80,12 @@ namespace UnityEngine
     {
         [field: SerializeField] public AudioClip clip { get; set; }
         [field: SerializeField] public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
+        bool playing;
+        float startTime;
+        /// <summary>A sound that does not loop ends after its clip's length.</summary>
+        public bool isPlaying { get { return playing && (loop || Time.time < startTime + clip.length); } }
+        public void Play() { playing = clip != null; startTime = Time.time; }
+        public void Stop() { playing = false; }
     }
 
     public enum KeyCode
