@@ -69,15 +69,16 @@ public static class Host
 			?? throw new ArgumentException("no button or field shown named " + name);
 	}
 
-	public static void Click(string name) { Shown(name).GetComponent<Button>().Click(); Engine.RunFrame(); }
+	public static void Click(string name) { Engine.RunFrame(() => Shown(name).GetComponent<Button>().Click()); }
 
 	public static void Type(string name, string text)
 	{
-		var field = Shown(name);
-		field.GetComponent<InputField>().text = text;
-		var edit = field.GetComponent<OnEdit>();
-		if (edit != null) edit.action();
-		Engine.RunFrame();
+		Engine.RunFrame(() => {
+			var field = Shown(name);
+			field.GetComponent<InputField>().text = text;
+			var edit = field.GetComponent<OnEdit>();
+			if (edit != null) edit.action();
+		});
 	}
 
 	public static string Screen()

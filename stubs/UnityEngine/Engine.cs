@@ -35,6 +35,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, timer, scene and prefab (tests start from here).</summary>
         public static void Reset()
         {
+            foreach (var o in objects) { o.destroyed = true; foreach (var c in o.components) c.destroyed = true; }
             objects.Clear(); scenes.Clear(); prefabs.Clear(); destroyQueue.Clear(); Resources.cache.Clear();
             nextKeys.Clear(); keys.Clear(); pendingScene = null; pendingAwake = null; Errors.Clear();
             Application.loadedLevelName = ""; Time.frameCount = 0; Time.time = 0;
@@ -45,12 +46,17 @@ namespace UnityEngine
         public static void RunSeconds(float seconds) { RunFrames((int)Math.Ceiling(seconds / FrameSeconds)); }
 
         /// <summary>Start before the first Update, Update on active objects, timers, destruction, then a pending scene load.</summary>
-        public static void RunFrame()
+        public static void RunFrame() { RunFrame(null); }
+
+        /// <summary>A frame whose input (a click, say) is handled after the Starts and before the Updates, as the UI's event system does.</summary>
+        public static void RunFrame(Action input)
         {
             keys.Clear(); keys.UnionWith(nextKeys); nextKeys.Clear();
             Time.frameCount++;
             Time.time += FrameSeconds;
             foreach (var b in Live<MonoBehaviour>().Where(b => !b.started)) { if (Runs(b) && !b.started) { b.started = true; Call(b, "Start"); } }
+            Exception failed = null;
+            if (input != null) { try { input(); } catch (Exception e) { failed = e; } }
             foreach (var b in Live<MonoBehaviour>().Where(b => b.started)) { if (Runs(b)) Call(b, "Update"); }
             var until = MainThreadScheduler.Now + TimeSpan.FromSeconds(FrameSeconds);
             while (MainThreadScheduler.Now < until)
@@ -59,6 +65,7 @@ namespace UnityEngine
             }
             EndOfFrame();
             keys.Clear();
+            if (failed != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failed).Throw();
         }
 
         static bool Runs(MonoBehaviour b) { return !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy; }

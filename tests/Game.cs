@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Plays the game through the example's wiring, as a player at the terminal would.</summary>
+static class Game
+{
+	public static string SaveDir;
+
+	/// <summary>A new run of the program with an empty save folder, standing on the home page.</summary>
+	public static void StartAtHome()
+	{
+		SaveDir = Path.Combine(Path.GetTempPath(), "maiden-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(SaveDir);
+		Maiden.Status.Master.Character.current = null;
+		Maiden.Script.ScriptEntryFrequencySets.current = null;
+		Host.Start(SaveDir);
+		Click("StartButton");
+		Engine.RunFrames(2);
+		if (Shown("CloseButton")) Click("CloseButton");
+	}
+
+	public static string Scene { get { return Application.loadedLevelName; } }
+
+	public static bool Shown(string name)
+	{
+		return Engine.Objects.Any(o => o.name == name && o.activeInHierarchy);
+	}
+
+	public static void Click(string name) { Host.Click(name); }
+
+	public static string Text(string name)
+	{
+		return Engine.Objects.Where(o => o.name == name && o.activeInHierarchy).Select(o => o.GetComponent<Text>().text).First();
+	}
+
+	public static void WaitFor(string scene, float seconds = 5)
+	{
+		for (var t = 0f; t < seconds && Scene != scene; t += Engine.FrameSeconds) Engine.RunFrame();
+		Assert.Equal(scene, Scene);
+		Engine.RunFrame();
+	}
+
+	public static Maiden.Status.BattleStatus Battle
+	{
+		get { return GameObject.Find("BattleStatus").GetComponent<BattleStatus>().model; }
+	}
+
+	/// <summary>Taps through a short story, taking the first answer at every choice.</summary>
+	public static void PlayStory()
+	{
+		for (var i = 0; i < 30 && Scene == "Scene_ShortStory"; i++)
+		{
+			if (Shown("Choice1")) Click("Choice1"); else Click("TalkWindow");
+			Engine.RunSeconds(1);
+		}
+	}
+
+	/// <summary>Taps through the talk and picks the given answer at every choice until the battle scene is left.</summary>
+	public static void PlayBattle(Func<int, string> answer, int steps = 200)
+	{
+		for (var i = 0; i < steps && Scene == "Scene_Battle"; i++)
+		{
+			var choice = answer(i);
+			if (Shown(choice)) Click(choice);
+			else if (Shown("TalkWindow")) Click("TalkWindow");
+			Engine.RunSeconds(0.5f);
+		}
+	}
+}

@@ -1,0 +1,183 @@
+using System.IO;
+using System.Linq;
+using Maiden;
+using Maiden.Status.Master;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Each screen's job, played by clicks through the example's scene wiring.</summary>
+public class ScreenTests
+{
+	[Fact]
+	public void HomePageShowsTheRoomNameAndALineAndTheTutorialOnce()
+	{
+		Game.SaveDir = null;
+		Maiden.Status.Master.Character.current = null;
+		var dir = Path.Combine(Path.GetTempPath(), "maiden-test-home-" + System.Guid.NewGuid().ToString("N"));
+		Host.Start(dir);
+		Game.Click("StartButton");
+		Engine.RunFrames(2);
+		Assert.Equal("Scene_MyPage", Game.Scene);
+		var name = Character.LoadDefault().user_name;
+		Assert.Equal(name + "の部屋", Game.Text("RoomText"));
+		Assert.DoesNotContain("奈良阪", Game.Text("BalloonText"));
+		Assert.NotEqual("", Game.Text("BalloonText"));
+		Assert.True(Game.Shown("Tutorial(Clone)"));
+		Assert.Equal(0, Character.LoadDefault().story_progress);
+
+		Game.Click("CheatButton");
+		Engine.RunFrames(2);
+		Game.Click("onClickBackmenu");
+		Engine.RunFrames(2);
+		Assert.Equal("Scene_MyPage", Game.Scene);
+		Assert.False(Game.Shown("Tutorial(Clone)"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void QuestGoesThroughLoadingToTheBattle()
+	{
+		Game.StartAtHome();
+		Game.Click("QuestButton");
+		Assert.Equal("Scene_Load", Game.Scene);
+		Game.WaitFor("Scene_Battle");
+		Engine.RunFrames(2);
+		Assert.Equal(3, Game.Battle.enemy_count);
+		Assert.True(Game.Shown("1"));
+		Assert.Contains(GameManager.thisInstance.soundManager.BGM.clip.name, new[] { "17_normalbatle1", "18_normalbatle2", "19_normalbatle3" });
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ABattlePlayedByClicksIsWonAndTheResultGivesItsDearExperience()
+	{
+		Game.StartAtHome();
+		var before = Character.LoadDefault().dear_exp;
+		Game.Click("QuestButton");
+		Game.WaitFor("Scene_Battle");
+		Game.PlayBattle(step => new[] { "Answer1", "Answer2", "Answer1", "Answer3" }[step % 4]);
+		Game.WaitFor("Scene_Result");
+		Engine.RunSeconds(6);
+		var basePoint = int.Parse(Game.Text("GetPoint"));
+		var bonus = decimal.Parse(Game.Text("GetBonus").TrimStart('x'));
+		var sum = int.Parse(Game.Text("SumPoint"));
+		Assert.InRange(basePoint, 100, 114);
+		Assert.Equal(System.Convert.ToInt32(basePoint * bonus), sum);
+		Character.current = null;
+		Assert.Equal(before + sum, Character.LoadDefault().dear_exp);
+		Game.Click("GoHomeButton");
+		Engine.RunFrames(2);
+		Assert.Equal("Scene_MyPage", Game.Scene);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ALostBattleShowsTheLoseWindowWhichGoesHome()
+	{
+		Game.StartAtHome();
+		Game.Click("QuestButton");
+		Game.WaitFor("Scene_Battle");
+		Engine.RunFrames(2);
+		Game.Battle.character.hp = 1;
+		Engine.HoldKey(KeyCode.R);
+		Engine.RunFrame();
+		Game.PlayBattle(step => "Answer1", 40);
+		Assert.True(Game.Shown("LoseWindow(Clone)"));
+		Game.Click("GoHomeButton");
+		Engine.RunFrames(2);
+		Assert.Equal("Scene_MyPage", Game.Scene);
+	}
+
+	[Fact]
+	public void TwoWonBattlesCarryTheCommandAndSkillStatisticsOver()
+	{
+		Game.StartAtHome();
+		for (var battle = 0; battle < 2; battle++)
+		{
+			Game.Click("QuestButton");
+			Game.WaitFor("Scene_Battle");
+			if (battle == 1)
+			{
+				var commands = Maiden.Script.ScriptEntryFrequencySets.current;
+				Assert.Contains(commands.condition_names, name => commands[name].ContainsKey("攻撃") && commands[name]["攻撃"] > 0);
+			}
+			Game.PlayBattle(step => new[] { "Answer1", "Answer2", "Answer1" }[step % 3]);
+			Game.WaitFor("Scene_Result");
+			Engine.RunSeconds(6);
+			Game.Click("GoHomeButton");
+			Engine.RunFrames(2);
+		}
+		var skills = new FrequencySets(DataHandler.GetToObject("character_used_skill_frequency_sets", "persistentDataPath"));
+		var commandsSaved = new FrequencySets(DataHandler.GetToObject("script_entry_frequency_sets.json", "persistentDataPath"));
+		Assert.True(commandsSaved.condition_names.Sum(name => commandsSaved[name].Values.Sum()) >= 2);
+		Assert.NotEmpty(skills.condition_names);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheCheatScreenLoadsPresetsAndStartsABattleWithThem()
+	{
+		Game.StartAtHome();
+		Game.Click("CheatButton");
+		Engine.RunFrames(2);
+		Game.Click("onClickCharcterStatusButton2");
+		Game.Click("onClickEnemyStatusButton2");
+		Game.Click("onClickSkillPattern2");
+		var preset = (System.Collections.Generic.Dictionary<string, object>)DataHandler.GetToObject("character_battle_status2.json");
+		Assert.Contains(preset["max_hp"].ToString(), Game.Text("StatusView"));
+		for (var i = 0; i < 3; i++) Game.Click("DearPlusButton");
+		var dear = int.Parse(new string(Game.Text("DearPointText").Where(char.IsDigit).ToArray()));
+		Game.Click("onClickGoButtle");
+		Game.WaitFor("Scene_Load");
+		Engine.RunFrames(3);
+		if (Game.Scene == "Scene_ShortStory") Game.PlayStory();
+		Game.WaitFor("Scene_Battle");
+		Engine.RunFrames(2);
+		Assert.Equal(System.Convert.ToInt32(preset["max_hp"]), Game.Battle.character.max_hp);
+		Assert.Equal(dear, Game.Battle.character.dear);
+		var enemies = ((System.Collections.Generic.List<object>)DataHandler.GetToObject("enemy_battle_status2.json"))
+			.Select(e => (string)((System.Collections.Generic.Dictionary<string, object>)e)["名前"]).ToList();
+		Assert.All(Game.Battle.enemies.Values, enemy => Assert.Contains(enemy.name, enemies));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheSpecialBattlePlaysStoryOneAndKeepsItsBackground()
+	{
+		Game.StartAtHome();
+		Game.Click("CheatButton");
+		Engine.RunFrames(2);
+		Game.Click("onClickGoSpecialButtle");
+		Game.WaitFor("Scene_ShortStory");
+		Engine.RunFrames(2);
+		var first = Game.Text("TalkText");
+		Assert.NotEqual("", first);
+		Game.PlayStory();
+		Game.WaitFor("Scene_Battle");
+		var arguments = (HasStoryNumberArguments)GameManager.thisInstance.loadingObject;
+		Assert.NotNull(arguments.lastBackground);
+		Assert.Equal(arguments.lastBackground, GameObject.Find("Background").GetComponent<UnityEngine.UI.Image>().sprite.name);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheCollectionListsOnlyOpenedStoriesAndReplaysOne()
+	{
+		Game.StartAtHome();
+		Character.LoadDefault().story_progress = 1;
+		Character.SaveDefault();
+		Game.Click("ShortStoryButton");
+		Engine.RunFrames(2);
+		Assert.True(Game.Shown("Story0"));
+		Assert.True(Game.Shown("Story1"));
+		Assert.False(Game.Shown("Story2"));
+		Game.Click("Story1");
+		Game.WaitFor("Scene_ShortStory");
+		Game.PlayStory();
+		Game.WaitFor("Scene_ShortStoryCollection");
+		Game.Click("BackButton");
+		Engine.RunFrames(2);
+		Assert.Equal("Scene_MyPage", Game.Scene);
+		Assert.Empty(Engine.Errors);
+	}
+}
