@@ -166,22 +166,12 @@ public static class Scenes
 
 	static void Battle()
 	{
+		// The talk screen is built first, so its Start subscribes to the script before BattleManager's Start opens it
+		// (the order that the project's script execution order gives in the editor).
 		var statusObj = Obj("BattleStatus");
 		statusObj.AddComponent<BattleStatus>();
-		var mgrObj = Obj("BattleManager");
-		var mgr = mgrObj.AddComponent<BattleManager>();
-		mgr.objBattleStatus = statusObj;
-		mgr.objBG = Image("Background", null);
-		mgr.objSystemUi = Obj("SystemUI");
-		mgr.objEnemyWindow = Obj("EnemyWindow");
-		mgr.objLevel = Label("Level", null);
-		mgr.objLoseWindowParent = Obj("LoseWindowParent");
-		mgr.objCharacterHPGauge = Gauge<HPGauge>("CharacterHP", null);
-		mgr.objCharacterSPGauge = Gauge<SPGauge>("CharacterSP", null);
-		var sentimentObj = Obj("Sentiment");
-		var sentiment = sentimentObj.AddComponent<Sentiment>();
-		sentiment.objSentimentGauge = Enumerable.Range(1, 4).Select(i => Image("Sentiment" + i, sentimentObj)).ToArray();
-		mgr.objCharacterSentiment = sentimentObj;
+		var enemyWindow = Obj("EnemyWindow");
+		var spGauge = Gauge<SPGauge>("CharacterSP", null);
 
 		var tmObj = Obj("TalkManager");
 		var tm = tmObj.AddComponent<TalkManager>();
@@ -210,10 +200,24 @@ public static class Scenes
 		var smObj = Obj("SkillManager");
 		var sm = smObj.AddComponent<SkillManager>();
 		smObj.AddComponent<SkillEffectResourcePackage>().resources = SkillViews.Select(v => Resources.Load<GameObject>("Skills/SkillEffect_" + v)).ToArray();
-		sm.ObjEnemyPosBase = mgr.objEnemyWindow;
+		sm.ObjEnemyPosBase = enemyWindow;
 		sm.ObjCharcterPosBase = Obj("CharacterPosition");
-		sm.objSPGauge = mgr.objCharacterSPGauge;
+		sm.objSPGauge = spGauge;
 		sm.objBattleStatus = statusObj;
+
+		var mgr = Obj("BattleManager").AddComponent<BattleManager>();
+		mgr.objBattleStatus = statusObj;
+		mgr.objBG = Image("Background", null);
+		mgr.objSystemUi = Obj("SystemUI");
+		mgr.objEnemyWindow = enemyWindow;
+		mgr.objLevel = Label("Level", null);
+		mgr.objLoseWindowParent = Obj("LoseWindowParent");
+		mgr.objCharacterHPGauge = Gauge<HPGauge>("CharacterHP", null);
+		mgr.objCharacterSPGauge = spGauge;
+		var sentimentObj = Obj("Sentiment");
+		var sentiment = sentimentObj.AddComponent<Sentiment>();
+		sentiment.objSentimentGauge = Enumerable.Range(1, 4).Select(i => Image("Sentiment" + i, sentimentObj)).ToArray();
+		mgr.objCharacterSentiment = sentimentObj;
 	}
 
 	static GameObject AnswerSlot(int number, GameObject parent, GameObject tmObj)

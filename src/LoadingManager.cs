@@ -71,6 +71,8 @@ public class LoadingManager : MonoBehaviour
         }
         if (GameManager.thisInstance.cheatData.EnemyStatus != null)
         {
+            // Loaded first so that the later LoadDefault calls keep the cheat enemies as current.
+            Enemies.LoadDefault("enemy_battle_status.json", true);
             Enemies.current = GameManager.thisInstance.cheatData.EnemyStatus;
         }
         else

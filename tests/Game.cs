@@ -61,13 +61,16 @@ static class Game
 		}
 	}
 
-	/// <summary>Taps through the talk and picks the given answer at every choice until the battle scene is left.</summary>
-	public static void PlayBattle(Func<int, string> answer, int steps = 200)
+	/// <summary>Taps through the talk and, at each choice, picks the next of the given answers in turn (a lone choice sits in
+	/// another slot) until the battle scene is left.</summary>
+	public static void PlayBattle(string[] answers, int steps = 400)
 	{
+		var chosen = 0;
 		for (var i = 0; i < steps && Scene == "Scene_Battle"; i++)
 		{
-			var choice = answer(i);
-			if (Shown(choice)) Click(choice);
+			var shown = new[] { "Answer1", "Answer2", "Answer3" }.Where(Shown).ToList();
+			var answer = answers[chosen % answers.Length];
+			if (shown.Count > 0) { Click(shown.Contains(answer) ? answer : shown[0]); chosen++; }
 			else if (Shown("TalkWindow")) Click("TalkWindow");
 			Engine.RunSeconds(0.5f);
 		}

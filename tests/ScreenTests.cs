@@ -55,7 +55,7 @@ public class ScreenTests
 		var before = Character.LoadDefault().dear_exp;
 		Game.Click("QuestButton");
 		Game.WaitFor("Scene_Battle");
-		Game.PlayBattle(step => new[] { "Answer1", "Answer2", "Answer1", "Answer3" }[step % 4]);
+		Game.PlayBattle(new[] { "Answer1", "Answer2", "Answer1", "Answer3", "Answer2" });
 		Game.WaitFor("Scene_Result");
 		Engine.RunSeconds(6);
 		var basePoint = int.Parse(Game.Text("GetPoint"));
@@ -81,7 +81,7 @@ public class ScreenTests
 		Game.Battle.character.hp = 1;
 		Engine.HoldKey(KeyCode.R);
 		Engine.RunFrame();
-		Game.PlayBattle(step => "Answer1", 40);
+		Game.PlayBattle(new[] { "Answer1" }, 40);
 		Assert.True(Game.Shown("LoseWindow(Clone)"));
 		Game.Click("GoHomeButton");
 		Engine.RunFrames(2);
@@ -92,26 +92,36 @@ public class ScreenTests
 	public void TwoWonBattlesCarryTheCommandAndSkillStatisticsOver()
 	{
 		Game.StartAtHome();
+		string savedCommands = null, savedSkills = null, firstCommands = null, firstSkills = null;
 		for (var battle = 0; battle < 2; battle++)
 		{
 			Game.Click("QuestButton");
 			Game.WaitFor("Scene_Battle");
 			if (battle == 1)
 			{
-				var commands = Maiden.Script.ScriptEntryFrequencySets.current;
-				Assert.Contains(commands.condition_names, name => commands[name].ContainsKey("攻撃") && commands[name]["攻撃"] > 0);
+				firstCommands = savedCommands;
+				firstSkills = savedSkills;
+				var loaded = (LoadingManager.BattleStatusArguments)GameManager.thisInstance.loadingObject;
+				Assert.Equal(savedSkills, MiniJSON.Json.Serialize(((System.Collections.Generic.List<object>)loaded.character_skill_frequency_sets_list)[0]));
+				Assert.Equal(savedCommands, MiniJSON.Json.Serialize(Maiden.Script.ScriptEntryFrequencySets.current.Raw()));
 			}
-			Game.PlayBattle(step => new[] { "Answer1", "Answer2", "Answer1" }[step % 3]);
+			Game.PlayBattle(new[] { "Answer1", "Answer2", "Answer1" });
 			Game.WaitFor("Scene_Result");
+			savedCommands = DataHandler.Get("script_entry_frequency_sets.json", "persistentDataPath");
+			savedSkills = DataHandler.Get("character_used_skill_frequency_sets", "persistentDataPath");
 			Engine.RunSeconds(6);
 			Game.Click("GoHomeButton");
 			Engine.RunFrames(2);
 		}
-		var skills = new FrequencySets(DataHandler.GetToObject("character_used_skill_frequency_sets", "persistentDataPath"));
-		var commandsSaved = new FrequencySets(DataHandler.GetToObject("script_entry_frequency_sets.json", "persistentDataPath"));
-		Assert.True(commandsSaved.condition_names.Sum(name => commandsSaved[name].Values.Sum()) >= 2);
-		Assert.NotEmpty(skills.condition_names);
+		Assert.True(Total(savedCommands) > Total(firstCommands));
+		Assert.True(Total(savedSkills) > Total(firstSkills));
 		Assert.Empty(Engine.Errors);
+	}
+
+	static int Total(string saved)
+	{
+		var sets = new FrequencySets(MiniJSON.Json.Deserialize(saved));
+		return sets.condition_names.Sum(name => sets[name].Values.Sum());
 	}
 
 	[Fact]
@@ -121,7 +131,7 @@ public class ScreenTests
 		Game.Click("CheatButton");
 		Engine.RunFrames(2);
 		Game.Click("onClickCharcterStatusButton2");
-		Game.Click("onClickEnemyStatusButton2");
+		Game.Click("onClickEnemyStatusButton1");
 		Game.Click("onClickSkillPattern2");
 		var preset = (System.Collections.Generic.Dictionary<string, object>)DataHandler.GetToObject("character_battle_status2.json");
 		Assert.Contains(preset["max_hp"].ToString(), Game.Text("StatusView"));
@@ -135,9 +145,9 @@ public class ScreenTests
 		Engine.RunFrames(2);
 		Assert.Equal(System.Convert.ToInt32(preset["max_hp"]), Game.Battle.character.max_hp);
 		Assert.Equal(dear, Game.Battle.character.dear);
-		var enemies = ((System.Collections.Generic.List<object>)DataHandler.GetToObject("enemy_battle_status2.json"))
-			.Select(e => (string)((System.Collections.Generic.Dictionary<string, object>)e)["名前"]).ToList();
-		Assert.All(Game.Battle.enemies.Values, enemy => Assert.Contains(enemy.name, enemies));
+		var enemies = ((System.Collections.Generic.List<object>)DataHandler.GetToObject("enemy_battle_status1.json"))
+			.Select(e => System.Convert.ToInt32(((System.Collections.Generic.Dictionary<string, object>)e)["max_hp"])).ToList();
+		Assert.All(Game.Battle.enemies.Values, enemy => Assert.Contains(enemy.max_hp, enemies));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -157,6 +167,10 @@ public class ScreenTests
 		var arguments = (HasStoryNumberArguments)GameManager.thisInstance.loadingObject;
 		Assert.NotNull(arguments.lastBackground);
 		Assert.Equal(arguments.lastBackground, GameObject.Find("Background").GetComponent<UnityEngine.UI.Image>().sprite.name);
+		Game.PlayBattle(new[] { "Answer1" });
+		Game.WaitFor("Scene_Result");
+		Character.current = null;
+		Assert.Equal(1, Character.LoadDefault().story_progress);
 		Assert.Empty(Engine.Errors);
 	}
 
