@@ -227,6 +227,8 @@ public static class Scenes
 		answer.objTalkManager = tmObj;
 		Set(answer, "No", number - 1);
 		foreach (var layer in new[] { "Command", "Talk", "Skill" }) Obj("Deactivate", Image(layer, slot)).SetActive(false);
+		// The command layer's art: the icons of the three commands.
+		slot.transform.Find("Command").gameObject.AddComponent<Text>().text = new[] { "攻撃", "スキル", "会話" }[number - 1];
 		var help = Obj("SkillHelp", slot);
 		var skillHelp = help.AddComponent<SkillHelp>();
 		skillHelp.objTalkManager = tmObj;
