@@ -10,19 +10,23 @@ using Xunit;
 /// <summary>Plays the game through the example's wiring, as a player at the terminal would.</summary>
 static class Game
 {
-	public static string SaveDir;
-
-	/// <summary>A new run of the program with an empty save folder, standing on the home page.</summary>
-	public static void StartAtHome()
+	/// <summary>A new run of the program with an empty save folder, standing on the title.</summary>
+	public static void Start()
 	{
-		SaveDir = Path.Combine(Path.GetTempPath(), "maiden-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(SaveDir);
+		var saveDir = Path.Combine(Path.GetTempPath(), "maiden-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(saveDir);
 		Maiden.Status.Master.Character.current = null;
 		Maiden.Script.ScriptEntryFrequencySets.current = null;
-		Host.Start(SaveDir);
+		Host.Start(saveDir);
+	}
+
+	/// <summary>A new run, on the home page with the tutorial closed.</summary>
+	public static void StartAtHome()
+	{
+		Start();
 		Click("StartButton");
 		Engine.RunFrames(2);
-		if (Shown("CloseButton")) Click("CloseButton");
+		Click("CloseButton");
 	}
 
 	public static string Scene { get { return Application.loadedLevelName; } }

@@ -11,10 +11,7 @@ public class ScreenTests
 	[Fact]
 	public void HomePageShowsTheRoomNameAndALineAndTheTutorialOnce()
 	{
-		Game.SaveDir = null;
-		Maiden.Status.Master.Character.current = null;
-		var dir = Path.Combine(Path.GetTempPath(), "maiden-test-home-" + System.Guid.NewGuid().ToString("N"));
-		Host.Start(dir);
+		Game.Start();
 		Game.Click("StartButton");
 		Engine.RunFrames(2);
 		Assert.Equal("Scene_MyPage", Game.Scene);
@@ -42,7 +39,7 @@ public class ScreenTests
 		Assert.Equal("Scene_Load", Game.Scene);
 		Game.WaitFor("Scene_Battle");
 		Engine.RunFrames(2);
-		Assert.Equal(3, Game.Battle.enemy_count);
+		Assert.Equal(new[] { "高攻撃型", "標準", "標準" }, Game.Battle.enemies.OrderBy(e => e.Key).Select(e => e.Value.name));
 		Assert.True(Game.Shown("1"));
 		Assert.Contains(GameManager.thisInstance.soundManager.BGM.clip.name, new[] { "17_normalbatle1", "18_normalbatle2", "19_normalbatle3" });
 		Assert.Empty(Engine.Errors);
