@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,8 +16,13 @@ static class Game
 	{
 		var saveDir = Path.Combine(Path.GetTempPath(), "maiden-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(saveDir);
-		Maiden.Status.Master.Character.current = null;
-		Maiden.Script.ScriptEntryFrequencySets.current = null;
+		// A new run starts with no table loaded yet.
+		foreach (var type in typeof(GameManager).Assembly.GetTypes())
+			foreach (var name in new[] { "current", "current_path" })
+			{
+				var property = type.GetProperty(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (property != null && property.GetSetMethod(true) != null) property.SetValue(null, null);
+			}
 		Host.Start(saveDir);
 	}
 
