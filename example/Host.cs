@@ -87,6 +87,7 @@ public static class Host
 		var lines = new List<string> { "scene: " + Application.loadedLevelName };
 		lines.AddRange(shown.SelectMany(o => o.GetComponents<Text>()).Where(t => t.enabled && t.text != "").Select(t => "text " + t.name + ": " + t.text));
 		lines.AddRange(shown.SelectMany(o => o.GetComponents<InputField>()).Select(f => "field " + f.name + ": " + f.text));
+		lines.Add("shown: " + string.Join(", ", shown.Where(o => o.GetComponent<Image>() != null || o.GetComponent<Canvas>() != null || o.GetComponent<SpriteRenderer>() != null).Select(o => o.name).Distinct()));
 		lines.Add("buttons: " + string.Join(", ", shown.Where(o => o.GetComponent<Button>() != null).Select(o => o.name)));
 		lines.Add("sprites: " + string.Join(", ", shown.SelectMany(o => o.GetComponents<Image>().Select(i => i.sprite))
 			.Concat(shown.SelectMany(o => o.GetComponents<SpriteRenderer>()).Where(r => r.enabled).Select(r => r.sprite)).Where(s => s != null).Select(s => s.name)));
