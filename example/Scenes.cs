@@ -234,7 +234,6 @@ public static class Scenes
 		skillHelp.objTalkManager = tmObj;
 		Set(skillHelp, "No", number - 1);
 		Clickable(help, skillHelp, "OnClick");
-		help.name = "SkillHelp";
 		answer.objText = Label("AnswerText" + number, slot);
 		answer.objAnswerNextSprite = Image("AnswerNext" + number, slot);
 		answer.objAnswerNextSprite.SetActive(false);

@@ -90,17 +90,7 @@ public class iTween : MonoBehaviour
         Vector3 v = args.Contains(whole) ? (Vector3)args[whole] : (kind == Kind.MoveBy ? new Vector3(0, 0, 0) : from);
         v = new Vector3(Number("x", args, v.x), Number("y", args, v.y), Number("z", args, v.z));
         if (kind == Kind.MoveBy) to = from + v;
-        else if (kind == Kind.MoveTo) to = v;
-        // Turns take the shorter way round on each axis.
-        else to = from + new Vector3(Shortest(from.x, v.x), Shortest(from.y, v.y), Shortest(from.z, v.z));
-    }
-
-    static float Shortest(float a, float b)
-    {
-        float d = (b - a) % 360f;
-        if (d > 180f) d -= 360f;
-        if (d < -180f) d += 360f;
-        return d;
+        else to = v;
     }
 
     void Update()
@@ -120,11 +110,7 @@ public class iTween : MonoBehaviour
         }
         Current = to;
         string method = args["oncomplete"] as string;
-        if (method != null)
-        {
-            GameObject target = args.Contains("oncompletetarget") ? (GameObject)args["oncompletetarget"] : gameObject;
-            target.SendMessage(method, args["oncompleteparams"]);
-        }
+        if (method != null) SendMessage(method);
         Destroy(this);
     }
 }

@@ -90,7 +90,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs a builder with Awake held back until all its objects and fields are set, as a scene load does.</summary>
-        public static void BuildScene(Action builder)
+        static void BuildScene(Action builder)
         {
             var outer = pendingAwake;
             pendingAwake = new List<Component>();
