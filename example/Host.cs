@@ -95,7 +95,7 @@ public static class Host
 		if (sound != null)
 		{
 			lines.Add("bgm: " + (sound.BGM.isPlaying ? sound.BGM.clip.name : ""));
-			lines.Add("se: " + string.Join(", ", sound.SEs.Where(s => s.isPlaying).Select(s => s.clip.name)));
+			lines.Add("se: " + string.Join(", ", shown.SelectMany(o => o.GetComponents<AudioSource>()).Where(s => s != sound.BGM && s.isPlaying).Select(s => s.clip.name)));
 		}
 		return string.Join("\n", lines);
 	}

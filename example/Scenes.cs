@@ -9,6 +9,8 @@ using UnityEngine.UI;
 public static class Scenes
 {
 	public static readonly string[] SkillViews = { "heal", "guard", "slash", "storm", "focus" };
+	/// <summary>The data's skill views and the effect that the battle's S key plays.</summary>
+	static readonly string[] SkillEffects = SkillViews.Concat(new[] { "AngelSong" }).ToArray();
 
 	public static void Register()
 	{
@@ -32,9 +34,9 @@ public static class Scenes
 			Btn("GoHomeButton", o, w, "OnClickGoHome");
 			return o;
 		});
-		Engine.RegisterPrefab("Skills/DamageEffect", () => { var o = Obj("DamageEffect"); o.AddComponent<NumbersRenderer>(); o.AddComponent<Timed>().seconds = 1; return o; });
+		Engine.RegisterPrefab("Skills/DamageEffect", () => { var o = Obj("DamageEffect"); o.AddComponent<NumbersRenderer>().IntDigitNumber = 4; o.AddComponent<Timed>().seconds = 1; return o; });
 		Engine.RegisterPrefab("Skills/DropSP", () => { var o = Image("DropSP", null); o.AddComponent<DropSP>(); return o; });
-		foreach (var view in SkillViews)
+		foreach (var view in SkillEffects)
 		{
 			var name = view;
 			Engine.RegisterPrefab("Skills/SkillEffect_" + name, () => {
@@ -124,7 +126,8 @@ public static class Scenes
 		Set(name, "m_InputField", field);
 		user.objValueInput = input;
 		user.objValueText = Label("UserNameLabel", null);
-		input.AddComponent<OnEdit>().action = () => { name.OnTextChanged(); user.OnValueChanged(); name.OnEndEdit(); user.OnEndEdit(); };
+		field.onValueChanged.AddListener(text => { name.OnTextChanged(); user.OnValueChanged(); });
+		input.AddComponent<OnEdit>().action = () => { name.OnEndEdit(); user.OnEndEdit(); };
 		Btn("ClearNameButton", null, name, "OnClickClearText");
 		Btn("DetermineNameButton", null, name, "OnClickDetermineText");
 		Btn("SaveNameButton", null, user, "onClickSaveButton");
@@ -199,7 +202,7 @@ public static class Scenes
 
 		var smObj = Obj("SkillManager");
 		var sm = smObj.AddComponent<SkillManager>();
-		smObj.AddComponent<SkillEffectResourcePackage>().resources = SkillViews.Select(v => Resources.Load<GameObject>("Skills/SkillEffect_" + v)).ToArray();
+		smObj.AddComponent<SkillEffectResourcePackage>().resources = SkillEffects.Select(v => Resources.Load<GameObject>("Skills/SkillEffect_" + v)).ToArray();
 		sm.ObjEnemyPosBase = enemyWindow;
 		sm.ObjCharcterPosBase = Obj("CharacterPosition");
 		sm.objSPGauge = spGauge;
@@ -283,6 +286,7 @@ public static class Scenes
 			"onClickEnemyStatusButton1", "onClickEnemyStatusButton2", "onClickEnemyStatusButton3" })
 			Btn(method, null, mgr, method);
 		var soundTest = Obj("SoundTest").AddComponent<SoundTest>();
-		soundTest.audioSource = GameManager.thisInstance.soundManager.SEs[0];
+		soundTest.audioSource = soundTest.gameObject.AddComponent<AudioSource>();
+		soundTest.audioSource.clip = Resources.Load<AudioClip>("Sounds/SE/se_battle_nomal_damege");
 	}
 }

@@ -32,6 +32,24 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void TheSavedNameNamesTheRoomAndTheClearEmptiesTheLabel()
+	{
+		Game.StartAtHome();
+		Host.Type("UserNameInput", "ミカ");
+		Assert.Equal("ミカ", Game.Text("UserNameLabel"));
+		Game.Click("SaveNameButton");
+		Game.Click("CheatButton");
+		Engine.RunFrames(2);
+		Game.Click("onClickBackmenu");
+		Engine.RunFrames(2);
+		Assert.Equal("ミカの部屋", Game.Text("RoomText"));
+		Game.Click("ClearNameButton");
+		Assert.Equal("", Game.Text("UserNameLabel"));
+		Character.current = null;
+		Assert.Equal("ミカ", Character.LoadDefault().user_name);
+	}
+
+	[Fact]
 	public void QuestGoesThroughLoadingToTheBattle()
 	{
 		Game.StartAtHome();
@@ -52,6 +70,30 @@ public class ScreenTests
 		var before = Character.LoadDefault().dear_exp;
 		Game.Click("QuestButton");
 		Game.WaitFor("Scene_Battle");
+		Engine.RunFrames(2);
+		// The clicked enemy stays the target from turn to turn; it is given the HP and the low avoid to be hit on both attacks.
+		Game.Click("2");
+		var target = Game.Battle.enemies["2"];
+		target["max_hp"] = 1000;
+		target.hp = 1000;
+		target["回避力"] = 1;
+		var others = new[] { "1", "3" }.Select(id => Game.Battle.enemies[id].hp).ToList();
+		var hits = new System.Collections.Generic.List<NumbersRenderer>();
+		while (Game.Battle.turn < 3)
+		{
+			Game.PlayBattle(new[] { "Answer1" }, 1);
+			if (hits.Count > 0) continue;
+			hits = Engine.Objects.Where(o => o.name == "DamageEffect(Clone)").Select(o => o.GetComponent<NumbersRenderer>()).ToList();
+			if (hits.Count == 0) continue;
+			// The first hit's number shows each digit of the damage dealt.
+			Assert.Equal(1000 - target.hp, hits.Sum(number => number.Number));
+			Assert.All(hits, number => Assert.Equal(number.Number.ToString().Select(digit => "numbers_yellow_" + digit),
+				number.transform.Cast<Transform>().Select(child => child.GetComponent<SpriteRenderer>()).Where(r => r.enabled).Select(r => r.sprite.name)));
+		}
+		Assert.NotEmpty(hits);
+		Assert.True(target.hp < 1000);
+		Assert.Equal(others, new[] { "1", "3" }.Select(id => Game.Battle.enemies[id].hp));
+		target.hp = 1;
 		Game.PlayBattle(new[] { "Answer1", "Answer2", "Answer1", "Answer3", "Answer2" });
 		Game.WaitFor("Scene_Result");
 		Engine.RunSeconds(6);
@@ -78,6 +120,10 @@ public class ScreenTests
 		Game.Battle.character.hp = 1;
 		Engine.HoldKey(KeyCode.R);
 		Engine.RunFrame();
+		// A tap during the ending line does not stop the battle's end.
+		Game.Click("TalkStatusButton");
+		Engine.RunSeconds(1);
+		Game.Click("TalkStatusButton");
 		Game.PlayBattle(new[] { "Answer1" }, 40);
 		Assert.True(Game.Shown("LoseWindow(Clone)"));
 		Game.Click("GoHomeButton");
@@ -157,8 +203,12 @@ public class ScreenTests
 		Game.Click("onClickGoSpecialButtle");
 		Game.WaitFor("Scene_ShortStory");
 		Engine.RunFrames(2);
-		var first = Game.Text("TalkText");
-		Assert.NotEqual("", first);
+		Assert.NotEqual("", Game.Text("TalkText"));
+		Game.Click("TalkWindow");
+		Engine.RunSeconds(1);
+		Game.Click("Choice2");
+		Engine.RunSeconds(1);
+		Assert.Equal("ちょっとだけ。でも、あなたがいるから平気。", Game.Text("TalkText"));
 		Game.PlayStory();
 		Game.WaitFor("Scene_Battle");
 		var arguments = (HasStoryNumberArguments)GameManager.thisInstance.loadingObject;

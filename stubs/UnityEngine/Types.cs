@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's value types, assets, renderers, audio and attributes: only what src/ calls.
+// Stand-in for the Unity engine's value types, assets, renderers, audio, attributes and events: only what src/ and the example call.
 using System;
 
 namespace UnityEngine
@@ -100,4 +100,14 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public abstract class PropertyAttribute : Attribute { }
     public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height) { } }
     public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+}
+
+namespace UnityEngine.Events
+{
+    public class UnityEvent<T0>
+    {
+        event Action<T0> calls;
+        public void AddListener(Action<T0> call) { calls += call; }
+        public void Invoke(T0 arg) { if (calls != null) calls(arg); }
+    }
 }

@@ -16,8 +16,15 @@ namespace UnityEngine.UI
         [field: SerializeField] public Sprite sprite { get; set; }
     }
 
+    /// <summary>Raises onValueChanged whenever its text changes, typed or set from code.</summary>
     public class InputField : MonoBehaviour
     {
-        [field: SerializeField] public string text { get; set; } = "";
+        [SerializeField] string m_Text = "";
+        public Events.UnityEvent<string> onValueChanged { get; } = new Events.UnityEvent<string>();
+        public string text
+        {
+            get { return m_Text; }
+            set { if (m_Text == value) return; m_Text = value ?? ""; onValueChanged.Invoke(m_Text); }
+        }
     }
 }
