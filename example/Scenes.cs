@@ -8,9 +8,8 @@ using UnityEngine.UI;
 
 public static class Scenes
 {
-	public static readonly string[] SkillViews = { "heal", "guard", "slash", "storm", "focus" };
 	/// <summary>The data's skill views and the effect that the battle's S key plays.</summary>
-	static readonly string[] SkillEffects = SkillViews.Concat(new[] { "AngelSong" }).ToArray();
+	static readonly string[] SkillEffects = { "heal", "guard", "slash", "storm", "focus", "AngelSong" };
 
 	public static void Register()
 	{
