@@ -354,8 +354,7 @@ public class BattleManager : MonoBehaviour {
 
 		// BattleStatus演出用Defaultキー
 		if (Input.GetKey(KeyCode.V)) {
-			// Each press creates a new effect object and overwrites objBattleStatusEffect, so only
-			// the latest one can be removed with N.
+			// Each frame the key is held replaces the shown effect with a new one; N removes it.
 			DrawBattleStatusEffect(BattleState.NORMAL_BATTLE_START);
 		}
 		if (Input.GetKey(KeyCode.B)) {
@@ -412,8 +411,8 @@ public class BattleManager : MonoBehaviour {
     			break;
     	}
 
-    	// Replaces the reference to any effect still shown; the previous instance remains in the
-    	// scene.
+    	// Replaces any effect still shown: the previous instance is destroyed.
+    	Destroy(objBattleStatusEffect);
     	objBattleStatusEffect = Instantiate(Resources.Load("BattleScene/Prefab/BattleStatusEffect")) as GameObject;
 			objBattleStatusEffect.transform.SetParent(objSystemUi.transform);
 			objBattleStatusEffect.transform.FindChild("Image").gameObject.GetComponent<Image>().sprite = Resources.Load<Sprite>(image_sprite);

@@ -73,7 +73,7 @@ class NumbersRenderer : MonoBehaviour
             if (!parent.IsDecimal) return;
 
             // 小数点表現
-            this.initSpriteRenderer(position++);
+            this.initSpriteRenderer(position++).sprite = NumberSet.SpriteDot;
 
             for (var i = 0; i < parent.DecimalDigitNumber; i++)
             { DecimalRenderers.Add(initSpriteRenderer(position++)); }

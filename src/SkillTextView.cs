@@ -132,8 +132,8 @@ public class SkillTextView : MonoBehaviour
 	//
 	public void showSkillText()
 	{
-		// An empty list leaves the previous text on screen.
-		if(mSkillData.Count() == 0)	return;
+		// An empty list empties the text, so no earlier pattern's skills stay on screen.
+		if(mSkillData.Count() == 0)	{ GetComponent<Text>().text = string.Empty; return; }
 
 		//テキストコンポーネントの取得
 		Text text = GetComponent<Text>();

@@ -185,9 +185,8 @@ public class TalkManager : MonoBehaviour
 				Answer2.scrAnswer.setNo((int)ChoiseType.ANSWER1);
 
 				//描画位置の変更
-				EnableDrawAnswer((int)ChoiseType.ANSWER1);
-				// This disables the slot that the line above just enabled, so with one choice only
-				// Answer2 stays visible.
+				EnableDrawAnswer((int)ChoiseType.ANSWER2);
+				// With one choice only Answer2 is visible.
 				unEnableDrawAnswer((int)ChoiseType.ANSWER1);
 				unEnableDrawAnswer((int)ChoiseType.ANSWER3);
 			}

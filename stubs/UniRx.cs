@@ -13,8 +13,9 @@ namespace UniRx
     {
     }
 
-    public class Unit
+    public struct Unit
     {
+        public static readonly Unit Default = new Unit();
     }
 
     /// <summary>

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Maiden;
+using Maiden.Script;
 using Maiden.Skill;
 using Maiden.Status;
+using Maiden.Status.SpecificStatus;
 using UnityEngine;
 using Xunit;
 
@@ -68,5 +70,124 @@ public class ModelTests
 			.SelectMany(skills => skills.SortedSkillIDs.SelectMany(id => skills[id].effects)).ToList();
 		Assert.Contains(effects, effect => effect is SkillEffect.Attack);
 		Assert.All(effects, effect => Assert.False(string.IsNullOrEmpty(effect.ToString())));
+	}
+
+	[Fact]
+	public void AllEnemyEffectsChangeEveryEnemyAndADurationIsUndone()
+	{
+		Game.StartAtHome();
+		Game.Click("QuestButton");
+		Game.WaitFor("Scene_Battle");
+		var battle = Game.Battle;
+		var enemies = battle.enemies.Values.ToList();
+		var avoid = enemies.Select(enemy => enemy.avoid).ToList();
+		var accuracy = enemies.Select(enemy => enemy.accuracy).ToList();
+		Func<string, string, long, SkillEffectExecuter> run = (operation, key, value) =>
+		{
+			var effect = new Dictionary<string, object> { { "target", "all_enemies" }, { "operation", operation }, { "reference", "constant" }, { "key", key }, { "value", value }, { "delay", 0L } };
+			if (operation == "duration") effect["duration"] = 1L;
+			var executer = SkillEffect.Build(effect).GetExecuter(battle);
+			executer.Run();
+			return executer;
+		};
+		var set = run("set", "防御力", 7);
+		var change = run("change", "回避力", -3);
+		run("duration", "命中力", 5);
+		Engine.RunSeconds(0.5f);
+		Assert.True(set.result.succeed && change.result.succeed);
+		Assert.All(enemies, enemy => Assert.Equal(7, enemy.defence));
+		Assert.Equal(avoid.Select(value => value - 3), enemies.Select(enemy => enemy.avoid));
+		Assert.Equal(accuracy.Select(value => value + 5), enemies.Select(enemy => enemy.accuracy));
+		Engine.RunSeconds(1);
+		Assert.Equal(accuracy, enemies.Select(enemy => enemy.accuracy));
+	}
+
+	[Fact]
+	public void AnEffectAbortedOrDisposedBeforeItFiresReportsItsAbortOnce()
+	{
+		foreach (var operation in new[] { "change", "duration" })
+		{
+			var config = new Dictionary<string, object> { { "target", "character" }, { "operation", operation }, { "reference", "constant" }, { "key", "hp" }, { "value", 1L }, { "delay", 1L } };
+			if (operation == "duration") config["duration"] = 1L;
+			var effect = SkillEffect.Build(config);
+			var aborts = 0;
+			var executer = effect.GetExecuter(null);
+			executer.OnSkillEffectAbort += _ => aborts++;
+			executer.Abort();
+			executer.Dispose();
+			Assert.Equal(1, aborts);
+			executer = effect.GetExecuter(null);
+			executer.OnSkillEffectAbort += _ => aborts++;
+			executer.Dispose();
+			Assert.Equal(2, aborts);
+		}
+	}
+
+	[Fact]
+	public void AScriptsCharacterAndMusicReachTheirListeners()
+	{
+		var entries = new ScriptEntries(MiniJSON.Json.Deserialize(@"{""開始"": {""is_skill"": false, ""elements"": [{
+			""frequency"": [{""condition"": ""return (true)"", ""value"": ""return (1)""}], ""scripts"": {},
+			""before"": ""talk.set_character('lumi', true)\ntalk.set_bgm('3_story')""}]}}"));
+		var script = new ScriptStatus(new StatusWithRandom(), entries);
+		List<string> characters = null;
+		string bgm = null;
+		script.OnCharactersChange += list => characters = list.ToList();
+		script.OnBGMChange += id => bgm = id;
+		script.NextTalk("開始");
+		Assert.Equal(new[] { "lumi" }, characters);
+		Assert.Equal("3_story", bgm);
+	}
+
+	[Fact]
+	public void AChoiceKeepsItsElementTargetThroughItsRawForm()
+	{
+		var choices = new ChoiceDataList { new ChoiceData("はい", new ScriptEntryElementID("答え", 1)) };
+		var raw = (Dictionary<string, object>)((List<object>)choices.Raw())[0];
+		Assert.IsType<Dictionary<string, object>>(raw["next_id"]);
+		var loaded = new ChoiceDataList(MiniJSON.Json.Deserialize(MiniJSON.Json.Serialize(choices.Raw())));
+		var target = Assert.IsType<ScriptEntryElementID>(loaded[0].next_id);
+		Assert.Equal("答え", target.entry_id);
+		Assert.Equal(1, target.element_id);
+	}
+
+	[Fact]
+	public void AStatusReportsEachChangeOnceAndStillAfterItsListenersAreCleared()
+	{
+		var store = new StatusBase();
+		var enemy = new StatusHandler(store, new Dictionary<string, object>(), "敵1");
+		var enemyChanges = 0;
+		var storeChanges = 0;
+		enemy.OnChange += (key, value) => enemyChanges++;
+		store.OnChange += (key, value) => storeChanges++;
+		enemy["hp"] = 1;
+		enemy["hp"] = 2;
+		enemy["hp"] = 3;
+		Assert.Equal(2, enemyChanges);
+		enemy.RemoveAllOnChanges();
+		enemy["hp"] = 4;
+		store.RemoveAllOnChanges();
+		enemy["hp"] = 5;
+		Assert.Equal(4, storeChanges);
+	}
+
+	[Fact]
+	public void AQueryValueKeepsItsReservedCharacters()
+	{
+		Assert.Equal("q=a%26b%3Dc%2B1%23&n=x%20y", DataHandler.ObjectToQuery(new Dictionary<string, object> { { "q", "a&b=c+1#" }, { "n", "x y" } }));
+	}
+
+	[Fact]
+	public void ADecimalNumberShowsItsDot()
+	{
+		Game.Start();
+		var numbers = new GameObject("Numbers").AddComponent<NumbersRenderer>();
+		numbers.IsDecimal = true;
+		numbers.DecimalDigitNumber = 1;
+		numbers.FontColor = "yellow";
+		numbers.Number = 2.5;
+		Engine.RunFrame();
+		Assert.Equal(new[] { "numbers_yellow_2", "numbers_yellow_12", "numbers_yellow_5" },
+			numbers.transform.Cast<Transform>().Select(child => child.GetComponent<SpriteRenderer>().sprite.name));
 	}
 }

@@ -71,7 +71,7 @@ namespace Maiden {
 
             // Only values are escaped; keys are used as they are. {"a": 1, "b": "x y"} gives
             // "a=1&b=x%20y". DefaultIfEmpty keeps Aggregate from throwing on an empty dictionary.
-            return obj.Select((pair) => string.Format("{0}={1}", pair.Key, Uri.EscapeUriString(Convert.ToString(pair.Value)))).DefaultIfEmpty(string.Empty).Aggregate((a, b) => a + "&" + b);
+            return obj.Select((pair) => string.Format("{0}={1}", pair.Key, Uri.EscapeDataString(Convert.ToString(pair.Value)))).DefaultIfEmpty(string.Empty).Aggregate((a, b) => a + "&" + b);
         }
 
         public static string Get(string path, string root_name = null) { // データを取得する

@@ -457,14 +457,16 @@ namespace Maiden
 					}
 					//存在しない場合はError
 					else {
+						Script.ScriptEntryElementID entry_element_id = null;
 						try {
-							NextTalk(Script.ScriptEntryElementID.Wrap(id));
+							entry_element_id = Script.ScriptEntryElementID.Wrap(id);
 						}
 						catch (Exception) {
 							// The original wrap exception is replaced by one that names the bad
 							// id.
 							CallSessionError(new InvalidOperationException("id[" + id + "] must be ScriptEntryID, ScriptEntryElementID or ScriptEntryElementID like Dictionary"));
 						}
+						if (entry_element_id != null) { NextTalk(entry_element_id); }
 					}
 				}
 				public void NextTalk(string entry_id)
@@ -508,13 +510,14 @@ namespace Maiden
 							// add_delete set to true shows the character and false removes it. In
 							// both cases the current character is set to this name. Duplicates are
 							// never added to the list, and removing an absent name does nothing.
+							// The list changes first, so the list event sees the new list.
 							if (add_delete) {
-								this.character = character;
 								if (!characters.Contains(character)) { characters.Add(character); }
+								this.character = character;
 							}
 							else {
-								this.character = character;
 								if (characters.Contains(character)) { characters.Remove(character); }
+								this.character = character;
 							}
 						});
 						e.OnSurfaceChange += new Script.ScriptExecuter.SurfaceChangeEvent(surface_id => {
@@ -535,7 +538,7 @@ namespace Maiden
 						// overload.
 						e.OnNextTalk += NextTalk;
 						e.OnBGMChange += new Script.ScriptExecuter.BGMChangeEvent((bgm_id) => {
-							status["bgm_id"] = bgm_id;
+							bgm = bgm_id;
 						});
 
 						// The old executer is stopped first, and only then is the new one

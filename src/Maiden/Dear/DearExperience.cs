@@ -40,9 +40,11 @@ namespace Maiden.Dear {
             return Convert.ToInt32(DearExperience.BattleResultBonusRate(talk_count) * dear_experience_base);
         }
 
+        static readonly System.Random random = new System.Random();
+
         public static int BattleResultDearExperienceBase() { // バトルリザルトのDE経験値の基本値を取得する
             // Next(15) excludes 15, so the base ranges from 100 to 114.
-            return 100 + new System.Random().Next(15);
+            return 100 + random.Next(15);
         }
     }
 }

@@ -45,8 +45,8 @@ namespace Maiden.Script
         public ChoiceData(Dictionary<string, object> choice)
             :this(
                 (string)choice["label"],
-                choice["next_id"],
-                !choice.ContainsKey("description_id") ? null : choice["description_id"],
+                (choice["next_id"] is Dictionary<string, object>) ? ScriptEntryElementID.Wrap(choice["next_id"]) : choice["next_id"],
+                !choice.ContainsKey("description_id") ? null : (choice["description_id"] is Dictionary<string, object>) ? ScriptEntryElementID.Wrap(choice["description_id"]) : choice["description_id"],
                 choice.ContainsKey("mark") && (bool)(choice["mark"])
             )
         {
@@ -73,10 +73,8 @@ namespace Maiden.Script
         {
             Dictionary<string, object> rawable = new Dictionary<string, object>();
             rawable.Add("label", label);
-            // The Rawable cast leaves the object itself in the dictionary; it is not converted to
-            // its Raw form here.
-            rawable.Add("next_id", (next_id is Rawable) ? (Rawable)next_id : next_id);
-            rawable.Add("description_id", description_id != null && (description_id is Rawable) ? (Rawable)description_id : description_id);
+            rawable.Add("next_id", (next_id is Rawable) ? ((Rawable)next_id).Raw() : next_id);
+            rawable.Add("description_id", description_id != null && (description_id is Rawable) ? ((Rawable)description_id).Raw() : description_id);
             rawable.Add("mark", mark);
             return rawable;
         }

@@ -47,7 +47,7 @@ namespace Maiden.Script
             // then each time point is scheduled relative to subscription time. For time points 0s
             // and 2s, the scripts fire at about 0s and 2s, not 2s after the first.
             session = Observable
-                .Return((Unit)null)
+                .Return(Unit.Default)
                 .Do(_ => on_talk_session(this.entry.is_skill))
                 .Do(_ => Exec(this.element.before))
                 .TakeLast(1)

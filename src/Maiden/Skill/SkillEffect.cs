@@ -48,12 +48,10 @@ namespace Maiden.Skill
             switch (type.operation)
             {
                 case SkillEffectOperationType.set:
-                    // For all-enemy set and change, the prefix is added before the source key is
-                    // derived. A key of "hp" therefore becomes "set_each_hp", and max then reads
-                    // "max_set_each_hp". Duration effects get no prefix.
+                    // All-enemy effects write each enemy's own key, so the key gets no prefix:
+                    // "hp" sets every enemy's hp, and max reads each enemy's "max_hp".
                     if (type.target == Maiden.Status.BattleStatus.ChildType.all_enemies)
                     {
-                        type.AddKeyPrefix("set_each_");
                         switch (type.operation_reference)
                         {
                             case SkillEffectOperationReferenceType.constant:
@@ -83,7 +81,6 @@ namespace Maiden.Skill
                 case SkillEffectOperationType.change:
                     if (type.target == Maiden.Status.BattleStatus.ChildType.all_enemies)
                     {
-                        type.AddKeyPrefix("change_each_");
                         switch (type.operation_reference)
                         {
                             case SkillEffectOperationReferenceType.constant:
@@ -219,7 +216,7 @@ namespace Maiden.Skill
 
                         ((SetAllEnemyBy)effect).actual_changed_values[key] = value_[dst_key] - before;
                         return value_[dst_key];
-                    });
+                    }).ToList();
 
                     // Succeeds if at least one enemy's value changed. With no entries it fails.
                     return new SkillEffectMultiResult(dst_key, ((SetAllEnemyBy)effect).actual_changed_values, ((SetAllEnemyBy)effect).actual_changed_values.Any(pair=> pair.Value != 0));
@@ -272,7 +269,7 @@ namespace Maiden.Skill
 
                         ((ChangeAllEnemyBy)effect).actual_changed_values[key] = value_[dst_key] - before;
                         return value_[dst_key];
-                    });
+                    }).ToList();
 
                     return new SkillEffectMultiResult(dst_key, ((ChangeAllEnemyBy)effect).actual_changed_values, ((ChangeAllEnemyBy)effect).actual_changed_values.Any(pair=> pair.Value != 0));
                 })
@@ -339,7 +336,7 @@ namespace Maiden.Skill
 
                         ((DurationAllEnemyBy)effect).actual_changed_values[key] = value_[dst_key] - before;
                         return value_[dst_key];
-                    });
+                    }).ToList();
 
                     return new SkillEffectMultiResult(dst_key, ((DurationAllEnemyBy)effect).actual_changed_values, ((DurationAllEnemyBy)effect).actual_changed_values.Any(pair => pair.Value != 0));
                 },
@@ -354,7 +351,7 @@ namespace Maiden.Skill
                         // entry makes the dictionary lookup throw.
                         value2[dst_key] = value_ = before - ((DurationAllEnemyBy)effect).actual_changed_values[pair.Key];
                         return value_;
-                    });
+                    }).ToList();
                 })
             {
             }

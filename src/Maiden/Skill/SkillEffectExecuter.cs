@@ -8,6 +8,10 @@ namespace Maiden.Skill
     public abstract class SkillEffectExecuter : IDisposable
     {
         private bool disposed;
+        /// <summary>
+        /// Set by the first Abort that reports, so a later Abort or Dispose reports nothing more.
+        /// </summary>
+        private bool aborted;
         protected Status.BattleStatus status;
         /// <summary>
         /// Each event starts as an empty delegate so the Call methods can invoke it without a null
@@ -57,8 +61,8 @@ namespace Maiden.Skill
         }
 
         /// <summary>
-        /// Disposing runs Abort first, so an effect that has not yet fired still reports abort and
-        /// completed; a second Dispose does nothing.
+        /// Disposing runs Abort first, so an effect that has not yet fired or been aborted still
+        /// reports abort and completed; a second Dispose does nothing.
         /// </summary>
         public virtual void Dispose()
         {
@@ -165,14 +169,15 @@ namespace Maiden.Skill
             }
 
             /// <summary>
-            /// Once the effect has fired, Abort does nothing and no abort event is raised. Abort
-            /// must only be called after Run, because the delay subscription is created there.
+            /// Once the effect has fired or been aborted, Abort does nothing and no abort event is
+            /// raised. Before Run there is no delay subscription to cancel.
             /// </summary>
             public override void Abort()
             {
-                if (!this.has_do_effect)
+                if (!this.has_do_effect && !this.aborted)
                 {
-                    this.delay.Dispose();
+                    this.aborted = true;
+                    if (this.delay != null) this.delay.Dispose();
                     base.Abort();
                     base.CallSkillEffectCompleted();
                 }
@@ -255,22 +260,23 @@ namespace Maiden.Skill
             /// </summary>
             public override void Abort()
             {
-                if (!this.has_do_effect)
+                if (!this.has_do_effect && !this.aborted)
                 {
-                    this.delay.Dispose();
+                    this.aborted = true;
+                    if (this.delay != null) this.delay.Dispose();
                     base.Abort();
-                    this.duration.Dispose();
+                    if (this.duration != null) this.duration.Dispose();
                     base.CallSkillEffectCompleted();
                 }
             }
 
             /// <summary>
             /// The end timer is disposed before the base Dispose, so an effect that already fired
-            /// is never undone afterwards. This also requires Run to have been called.
+            /// is never undone afterwards. Before Run there is no end timer.
             /// </summary>
             public override void Dispose()
             {
-                this.duration.Dispose();
+                if (this.duration != null) this.duration.Dispose();
                 base.Dispose();
             }
 

@@ -223,12 +223,14 @@ namespace Maiden.Status
     {
       if (!values.ContainsKey(key)) this[key] = default_value;
       values[key].RemoveAllOnChange();
+      // The store's own forwarding to OnChange stays.
+      values[key].OnChange += (v) => OnChange(key, v);
     }
     public void RemoveAllOnChanges()
     {
       foreach (var pair in values)
       {
-        pair.Value.RemoveAllOnChange();
+        RemoveAllOnChange(pair.Key);
       }
     }
     public void TriggerOnChange(IEnumerable<string> keys = null)
@@ -328,6 +330,7 @@ namespace Maiden.Status
         pair.Value.Dispose();
       }
       values.Clear();
+      this.stable_executer = null;
 
       this.disposed = true;
       GC.SuppressFinalize(this);

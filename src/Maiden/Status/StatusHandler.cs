@@ -30,6 +30,11 @@ namespace Maiden.Status
 
     public StatusBase status { get; private set; }
 
+    /// <summary>
+    /// The one forwarding callback of each key set through this handler.
+    /// </summary>
+    private readonly Dictionary<string, StatusValue.ChangeEvent> forwards = new Dictionary<string, StatusValue.ChangeEvent>();
+
     public string prefix { get; private set; }
 
     public StatusHandler(StatusBase status, Dictionary<string, object> initial_status, string prefix = null)
@@ -82,11 +87,13 @@ namespace Maiden.Status
       set
       {
         status[prefix + key] = value;
-        // Registers a fresh callback on every set, so repeated sets of one key add one more
-        // listener each time.
-        SetOnChange(key, v => {
+        // Each key keeps one forwarding callback: a repeated set attaches it again in place of
+        // itself, and after the key's listeners are cleared it attaches it anew.
+        if (!forwards.ContainsKey(key)) forwards[key] = v => {
           _OnChange(key, v);
-        });
+        };
+        RemoveOnChange(key, forwards[key]);
+        SetOnChange(key, forwards[key]);
       }
     }
 
@@ -132,7 +139,7 @@ namespace Maiden.Status
     public void RemoveAllOnChanges()
     {
       foreach(var pair in status.values.Where(pair => pair.Key.StartsWith(prefix)))
-        pair.Value.RemoveAllOnChange();
+        status.RemoveAllOnChange(pair.Key);
     }
 
     public void TriggerOnChange(IEnumerable<string> keys = null)

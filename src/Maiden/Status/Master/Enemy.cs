@@ -14,7 +14,7 @@ namespace Maiden.Status.Master
         public Enemy(StatusBase status, object initial_status, string id="")
             : this(status, (Dictionary<string, object>)initial_status, id) { }
         public Enemy(object initial_status, string id)
-            : base(initial_status, id) {}
+            : base(initial_status, "敵" + id) {}
         public Enemy(object initial_status)
             : base(initial_status, String.Empty) { }
 
