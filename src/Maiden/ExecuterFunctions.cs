@@ -130,7 +130,7 @@ namespace Maiden
                         // On a tie only the first entry holding the maximum, in enumeration order,
                         // counts as most frequent. For example, with counts a:3 and b:3, only the
                         // entry that enumerates first answers true.
-                        return fset != null && fset.FirstOrDefault(src => src.Value == fset.Values.Max()).Key == entry_id;
+                        return fset != null && fset.FirstOrDefault(pair => pair.Value == fset.Values.Max()).Key == entry_id;
                     }
                 ) },
 

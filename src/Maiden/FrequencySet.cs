@@ -73,20 +73,20 @@ namespace Maiden
                 // a row.
                 random = new Random();
             }
-            var lst = new List<string>();
+            var draws = new List<string>();
             foreach (var pair in this)
             {
                 // Each key appears as many times as its count, so {a:3, b:1} yields a with 3/4
                 // chance. A negative count makes Enumerable.Repeat throw.
-                lst.AddRange(Enumerable.Repeat(pair.Key, pair.Value));
+                draws.AddRange(Enumerable.Repeat(pair.Key, pair.Value));
             }
             // An empty set or all-zero counts gives null, not an exception.
-            if (lst.Count == 0)
+            if (draws.Count == 0)
             {
                 return null;
             }
 
-            return lst[random.Next(lst.Count)];
+            return draws[random.Next(draws.Count)];
         }
 
         public object Raw()

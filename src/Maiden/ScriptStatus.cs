@@ -492,12 +492,12 @@ namespace Maiden
 						var entry = entries[entry_element_id.entry_id];
 						var element = entry[entry_element_id.element_id];
 
-						var e = new Script.ScriptExecuter(entry_element_id.entry_id, entry, element, status);
+						var new_executer = new Script.ScriptExecuter(entry_element_id.entry_id, entry, element, status);
 						// This handler fires when the new scene's talk session starts. It records
 						// the scene in history, which raises HistoryAdd, and then clears the
 						// previous text, choices and jump targets, so stale choices cannot be
 						// selected.
-						e.OnTalkSession += new Script.ScriptExecuter.TalkSessionEvent(is_skill_talk => {
+						new_executer.OnTalkSession += new Script.ScriptExecuter.TalkSessionEvent(is_skill_talk => {
 							history.Add(entry_element_id);
 							this.is_skill_talk = is_skill_talk;
 							script = null;
@@ -505,7 +505,7 @@ namespace Maiden
 							next_id = null;
 							next_program_jump_id = null;
 						});
-						e.OnCharacterChange += new Script.ScriptExecuter.CharacterChangeEvent((character, add_delete) =>
+						new_executer.OnCharacterChange += new Script.ScriptExecuter.CharacterChangeEvent((character, add_delete) =>
 						{
 							// add_delete set to true shows the character and false removes it. In
 							// both cases the current character is set to this name. Duplicates are
@@ -520,32 +520,32 @@ namespace Maiden
 								this.character = character;
 							}
 						});
-						e.OnSurfaceChange += new Script.ScriptExecuter.SurfaceChangeEvent(surface_id => {
+						new_executer.OnSurfaceChange += new Script.ScriptExecuter.SurfaceChangeEvent(surface_id => {
 							surface = surface_id;
 						});
-						e.OnScriptChange += new Script.ScriptExecuter.ScriptChangeEvent(script => {
+						new_executer.OnScriptChange += new Script.ScriptExecuter.ScriptChangeEvent(script => {
 							this.script = script;
 						});
-						e.OnChoicesChange += new Script.ScriptExecuter.ChoicesChangeEvent((choices, next_id, next_program_jump_id) => {
+						new_executer.OnChoicesChange += new Script.ScriptExecuter.ChoicesChangeEvent((choices, next_id, next_program_jump_id) => {
 							this.choices = choices;
 							this.next_id = next_id;
 							this.next_program_jump_id = next_program_jump_id;
 						});
-						e.OnSkillTriggerChange += new Script.ScriptExecuter.SkillTriggerChangeEvent(next_id => {
+						new_executer.OnSkillTriggerChange += new Script.ScriptExecuter.SkillTriggerChangeEvent(next_id => {
 							skill_trigger_id = next_id;
 						});
 						// The executer can chain straight into another scene through the object-id
 						// overload.
-						e.OnNextTalk += NextTalk;
-						e.OnBGMChange += new Script.ScriptExecuter.BGMChangeEvent((bgm_id) => {
+						new_executer.OnNextTalk += NextTalk;
+						new_executer.OnBGMChange += new Script.ScriptExecuter.BGMChangeEvent((bgm_id) => {
 							bgm = bgm_id;
 						});
 
 						// The old executer is stopped first, and only then is the new one
 						// subscribed. Disposing the old session through the setter happens after
 						// that.
-						executer = e;
-						session = e.Subscribe(CallSessionNext, CallSessionError, CallSessionComplete);
+						executer = new_executer;
+						session = new_executer.Subscribe(CallSessionNext, CallSessionError, CallSessionComplete);
 					}
 					catch (Exception e) {
 						CallSessionError(e);

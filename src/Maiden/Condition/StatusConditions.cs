@@ -47,16 +47,16 @@ namespace Maiden.Condition {
             // afterwards so later calls evaluate afresh.
             status["__Condition_Actives__"] = new Dictionary<string, bool>{};
             // Null when nothing holds; list order decides which condition wins.
-            var a = this.conditions.Find((_condition) => _condition.IsActive(status));
+            var active = this.conditions.Find((_condition) => _condition.IsActive(status));
             status["__Condition_Actives__"] = null;
-            return a;
+            return active;
         }
 
         public List<StatusCondition> Actives(Maiden.Status.StatusBase status) { // 成立する全てのStatusCondition列を取得
             status["__Condition_Actives__"] = new Dictionary<string, bool>{};
-            var a = this.conditions.Where((condition) => condition.IsActive(status)).ToList();
+            var actives = this.conditions.Where((condition) => condition.IsActive(status)).ToList();
             status["__Condition_Actives__"] = null;
-            return a;
+            return actives;
         }
 
         public override string ToString() {

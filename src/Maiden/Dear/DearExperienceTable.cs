@@ -38,7 +38,7 @@ namespace Maiden.Dear {
 
         public int Dear(int dear_exp) { // 指定したDE経験値が何DEか
             // With [0, 100, 300], 150 gives 1 and 300 gives 2; below the first entry gives -1.
-            return this.FindLastIndex((_dear_exp) => _dear_exp <= dear_exp);
+            return this.FindLastIndex((threshold) => threshold <= dear_exp);
         }
     }
 }

@@ -150,14 +150,14 @@ namespace Maiden.Script
         /// </summary>
         public int GetRandomElementID(Maiden.Status.StatusWithRandom status)
         {
-            var lst = new List<int>();
-            foreach (var ie in this.elements.Select((element, index) => new { index, element }))
+            var indexes = new List<int>();
+            foreach (var indexed in this.elements.Select((element, index) => new { index, element }))
             {
-                lst.AddRange(Enumerable.Repeat(ie.index, ie.element.GetFrequency(status)));
+                indexes.AddRange(Enumerable.Repeat(indexed.index, indexed.element.GetFrequency(status)));
             }
             // If every frequency is zero the list is empty, and the access throws
             // ScriptEntryElementNotFoundException.
-            return lst[status.random.Next(lst.Count)];
+            return indexes[status.random.Next(indexes.Count)];
         }
     }
 	

@@ -209,13 +209,13 @@ namespace Maiden.Skill
                     status.enemies.Select(pair =>
                     {
                         var key = pair.Key;
-                        var value_ = pair.Value;
+                        var enemy = pair.Value;
 
-                        var before = value_[dst_key];
-                        value_[dst_key] = (src_key == null ? (int)(value) : (int)(value * value_[src_key]));
+                        var before = enemy[dst_key];
+                        enemy[dst_key] = (src_key == null ? (int)(value) : (int)(value * enemy[src_key]));
 
-                        ((SetAllEnemyBy)effect).actual_changed_values[key] = value_[dst_key] - before;
-                        return value_[dst_key];
+                        ((SetAllEnemyBy)effect).actual_changed_values[key] = enemy[dst_key] - before;
+                        return enemy[dst_key];
                     }).ToList();
 
                     // Succeeds if at least one enemy's value changed. With no entries it fails.
@@ -262,13 +262,13 @@ namespace Maiden.Skill
                     status.enemies.Select(pair =>
                     {
                         var key = pair.Key;
-                        var value_ = pair.Value;
+                        var enemy = pair.Value;
 
-                        var before = value_[dst_key];
-                        value_[dst_key] += (src_key == null ? (int)(value) : (int)(value * value_[src_key]));
+                        var before = enemy[dst_key];
+                        enemy[dst_key] += (src_key == null ? (int)(value) : (int)(value * enemy[src_key]));
 
-                        ((ChangeAllEnemyBy)effect).actual_changed_values[key] = value_[dst_key] - before;
-                        return value_[dst_key];
+                        ((ChangeAllEnemyBy)effect).actual_changed_values[key] = enemy[dst_key] - before;
+                        return enemy[dst_key];
                     }).ToList();
 
                     return new SkillEffectMultiResult(dst_key, ((ChangeAllEnemyBy)effect).actual_changed_values, ((ChangeAllEnemyBy)effect).actual_changed_values.Any(pair=> pair.Value != 0));
@@ -329,28 +329,26 @@ namespace Maiden.Skill
                     status.enemies.Select(pair =>
                     {
                         var key = pair.Key;
-                        var value_ = pair.Value;
+                        var enemy = pair.Value;
 
-                        var before = value_[dst_key];
-                        value_[dst_key] += (src_key == null ? (int)(value) : (int)(value * value_[src_key]));
+                        var before = enemy[dst_key];
+                        enemy[dst_key] += (src_key == null ? (int)(value) : (int)(value * enemy[src_key]));
 
-                        ((DurationAllEnemyBy)effect).actual_changed_values[key] = value_[dst_key] - before;
-                        return value_[dst_key];
+                        ((DurationAllEnemyBy)effect).actual_changed_values[key] = enemy[dst_key] - before;
+                        return enemy[dst_key];
                     }).ToList();
 
                     return new SkillEffectMultiResult(dst_key, ((DurationAllEnemyBy)effect).actual_changed_values, ((DurationAllEnemyBy)effect).actual_changed_values.Any(pair => pair.Value != 0));
                 },
                 (Maiden.Status.BattleStatus status, decimal value, object flag, SkillEffect effect) =>
                 {
-                    var value_ = 0;
                     status.enemies.Select(pair =>
                     {
-                        var value2 = pair.Value;
-                        var before = value2[dst_key];
+                        var enemy = pair.Value;
+                        var before = enemy[dst_key];
                         // Subtracts each enemy's own recorded change. An enemy with no recorded
                         // entry makes the dictionary lookup throw.
-                        value2[dst_key] = value_ = before - ((DurationAllEnemyBy)effect).actual_changed_values[pair.Key];
-                        return value_;
+                        return enemy[dst_key] = before - ((DurationAllEnemyBy)effect).actual_changed_values[pair.Key];
                     }).ToList();
                 })
             {

@@ -29,30 +29,29 @@ namespace Maiden.Skill
         public SkillRunHistory Where(Func<SkillRunHistoryEntry, bool> predicate)
         {
             // Returns a new history holding the matching entries and leaves this one unchanged.
-            return new SkillRunHistory(Enumerable.Where<SkillRunHistoryEntry>(this, predicate));
+            return new SkillRunHistory(Enumerable.Where(this, predicate));
         }
 
         public FrequencySets GetFrequencySets(StatusConditions conditions)
         {
             // Every condition name gets a set up front, so conditions that never matched still
             // appear with an empty count.
-            FrequencySets sets = new FrequencySets(conditions.names.Select<string, FrequencySet>(name => new FrequencySet(name, new Dictionary<string, int>())).ToList<FrequencySet>());
+            FrequencySets sets = new FrequencySets(conditions.names.Select(name => new FrequencySet(name, new Dictionary<string, int>())).ToList());
             foreach (SkillRunHistoryEntry entry in this)
             {
                 // Each entry's conditions are evaluated against the status captured when the skill
                 // ran, not the fighter's current status.
-                StatusWithRandomAndCondition condition = new StatusWithRandomAndCondition(entry.status_snapshot, conditions, null);
-                foreach (StatusCondition condition2 in condition.ActiveConditions(null))
+                StatusWithRandomAndCondition status = new StatusWithRandomAndCondition(entry.status_snapshot, conditions);
+                foreach (StatusCondition condition in status.ActiveConditions())
                 {
                     // A skill name is seeded with 0 the first time it is seen under a condition.
                     // For example, two runs of a skill named "a" under the same active condition
                     // produce a count of 2.
-                    if (!sets[condition2].ContainsKey(entry.skill.name))
+                    if (!sets[condition].ContainsKey(entry.skill.name))
                     {
-                        sets[condition2][entry.skill.name] = 0;
+                        sets[condition][entry.skill.name] = 0;
                     }
-                    FrequencySet set = sets[condition2];
-                    set[entry.skill.name] = set[entry.skill.name] + 1;
+                    sets[condition][entry.skill.name]++;
                 }
             }
             return sets;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using T = System.Single;
 
 namespace Maiden.Status.Master
 {
@@ -38,14 +37,14 @@ namespace Maiden.Status.Master
                     // Saved progress is laid over the freshly loaded defaults; if the save file is
                     // absent or any key is missing or of another type, the exception is swallowed
                     // and the rest keep their default values.
-                    Dictionary<string, object> s = (Dictionary<string, object>)
+                    Dictionary<string, object> saved = (Dictionary<string, object>)
                         DataHandler.GetToObject(save_path, "persistentDataPath");
                     
                     // Numbers in the save data are unboxed as long first, since a direct cast of a
                     // boxed long to int would throw.
-                    current.dear_exp = (int)(long)s["親愛度経験値"];
-                    current.story_progress = (int)(long)s["ミニストーリー進行度"];
-                    current.user_name = (string)s["ユーザー名"];
+                    current.dear_exp = (int)(long)saved["親愛度経験値"];
+                    current.story_progress = (int)(long)saved["ミニストーリー進行度"];
+                    current.user_name = (string)saved["ユーザー名"];
 
                 }
                 catch

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using T = System.Single;
-using E = Maiden.Status.Master.Enemy;
 
 namespace Maiden.Status.Master
 {
@@ -122,7 +120,7 @@ namespace Maiden.Status.Master
                     select GetRandomEnemyByGroup(group_name, status.random);
             // Groups with no enemies give null and are dropped, so the list can be shorter than
             // the number of frequency sets, or empty.
-            return (from skill in enemies where skill != null select skill).ToList();
+            return (from enemy in enemies where enemy != null select enemy).ToList();
         }
 
     }
