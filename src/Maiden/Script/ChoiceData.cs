@@ -85,8 +85,8 @@ namespace Maiden.Script
             // shown.
             return string.Format("＞ {0} ＞ {1} (説明文ID:{2})",
                 label,
-                (next_id is Rawable) ? (Rawable)next_id : next_id,
-                description_id != null && (description_id is Rawable) ? (Rawable)description_id : description_id,
+                next_id,
+                description_id,
                 mark
             );
         }
@@ -120,7 +120,7 @@ namespace Maiden.Script
 
         public object Raw()
         {
-            return this.Select(data => (data is Rawable) ? ((Rawable)data).Raw() : data).ToList();
+            return this.Select(data => data.Raw()).ToList();
         }
 
         public override string ToString()

@@ -26,7 +26,7 @@ namespace Maiden.Script
 
         public object Raw()
         {
-            return this.Select(data => (data is Rawable) ? ((Rawable)data).Raw() : data).ToList();
+            return this.Select(data => data.Raw()).ToList();
         }
     }
 }

@@ -159,7 +159,6 @@ namespace Maiden.Skill
         {
             private UniRx.IObservable<long> delay_timer;
             private IDisposable delay;
-            private bool _has_do_effect;
 
             public Change(SkillEffect effect, Status.BattleStatus status, decimal delay, object flag = null) : base(effect, status, flag)
             {
@@ -243,8 +242,6 @@ namespace Maiden.Skill
             private IDisposable delay;
             private UniRx.IObservable<long> duration_timer;
             private IDisposable duration;
-            private bool _has_do_effect;
-            private bool _has_done_effect;
 
             public Duration(SkillEffect effect, Status.BattleStatus status, decimal delay, decimal duration, object flag = null) : base(effect, status, flag)
             {

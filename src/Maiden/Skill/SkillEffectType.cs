@@ -39,8 +39,8 @@ namespace Maiden.Skill
         }
 
         /// <summary>
-        /// This changes the key in place. Build calls it for all-enemy set and change effects, so
-        /// running Build twice on the same instance would add the prefix twice.
+        /// This changes the key in place, so calling it twice on the same instance adds the prefix
+        /// twice.
         /// </summary>
         public void AddKeyPrefix(string prefix)
         {
