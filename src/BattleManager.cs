@@ -334,7 +334,7 @@ public class BattleManager : MonoBehaviour {
         //BGM再生
         GameManager.thisInstance.soundManager.PlayBGM(TRACK, true);
 				
-		// ==== c. Prologue of Battle
+		// Prologue of Battle
 
 		if(status.character.dear <= 1) {
 			// The tutorial talk entry is chosen by the same dear check as the tutorial enemy

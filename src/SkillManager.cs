@@ -121,28 +121,28 @@ public class SkillManager : MonoBehaviour
 	{
 		if( executer.effect.type.target==Maiden.Status.BattleStatus.ChildType.all_enemies || executer.effect.type.target==Maiden.Status.BattleStatus.ChildType.enemy )
 		{
-			GameObject DamageEffectEntity = Resources.Load("Skills/DropSP" ) as GameObject;
-			GameObject DamageEffect = Instantiate(DamageEffectEntity) as GameObject;
+			GameObject DropSPEntity = Resources.Load("Skills/DropSP" ) as GameObject;
+			GameObject DropSPObject = Instantiate(DropSPEntity) as GameObject;
 
-			DamageEffect.transform.parent = this.transform;
-			DamageEffect.transform.position = position;
-			DamageEffect.transform.localScale = Vector3.one;
+			DropSPObject.transform.parent = this.transform;
+			DropSPObject.transform.position = position;
+			DropSPObject.transform.localScale = Vector3.one;
 			// DropSP is looked up in children, so the prefab may put it below the root.
-			DamageEffect.transform.GetComponentInChildren<DropSP> ().setStatuse(objBattleStatus, objSPGauge);
+			DropSPObject.transform.GetComponentInChildren<DropSP> ().setStatuse(objBattleStatus, objSPGauge);
 		}
 	}
 
 
 	void SetSkillEvents()
 	{
-		// name and view take each other's fields; they are only logged.
+		// The skill's view and name are only logged.
 		modelBattleStatus.character.normal_attack_skill.OnSkillRun += (SkillExecuter executer) =>
 		{
-			string name=executer.skill.view;
-			string view=executer.skill.name;
+			string view=executer.skill.view;
+			string name=executer.skill.name;
 			
-			Debug.Log(name);
 			Debug.Log(view);
+			Debug.Log(name);
 		};
 		
 		modelBattleStatus.character.normal_attack_skill.OnSkillEffectDo += (SkillEffectExecuter executer) =>
@@ -205,26 +205,26 @@ public class SkillManager : MonoBehaviour
 		modelBattleStatus.character.skill.OnSkillRun += (SkillExecuter executer) =>
 		{
 
-			string name=executer.skill.view;
-			string view=executer.skill.name;
-			Debug.Log(name);
+			string view=executer.skill.view;
+			string name=executer.skill.name;
 			Debug.Log(view);
+			Debug.Log(name);
 
 			// The manager is looked up by the GameObject name "SkillManager", so the scene object
 			// must keep that name.
-			var SkillManager=GameObject.Find("SkillManager").GetComponent<SkillManager>();
+			var skillManager=GameObject.Find("SkillManager").GetComponent<SkillManager>();
 			// All-enemy skills spawn one effect per registered enemy position; other skills spawn
 			// one at the current target.
 			if ( executer.skill.HasAllEnemiesTarget() )
 			{
 				foreach( Vector3 vec in EnemyEffectPositions.Values.ToArray() )
 				{
-					SkillManager.DoSkill(executer.skill.view, 100, vec);
+					skillManager.DoSkill(executer.skill.view, 100, vec);
 				}
 			}
 			else
 			{
-				SkillManager.DoSkill(executer.skill.view, 100,EnemyEffectPositions[modelBattleStatus.character.target]);
+				skillManager.DoSkill(executer.skill.view, 100,EnemyEffectPositions[modelBattleStatus.character.target]);
 			}
 
 			// The sound is chosen by the skill's view name, e.g. "SE_Skill_" plus view.
@@ -333,11 +333,11 @@ public class SkillManager : MonoBehaviour
 		{
 			enemy.normal_attack_skill.OnSkillRun += (SkillExecuter executer) =>
 			{
-					string name=executer.skill.view;
-					string view=executer.skill.name;
+					string view=executer.skill.view;
+					string name=executer.skill.name;
 					
-					Debug.Log(name);
 					Debug.Log(view);
+					Debug.Log(name);
 			};
 			
 			enemy.normal_attack_skill.OnSkillEffectDo += (SkillEffectExecuter executer) =>

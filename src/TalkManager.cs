@@ -123,13 +123,13 @@ public class TalkManager : MonoBehaviour
 		};
 		// HideEmptyChoices rebuilds the answers from the script's current choice list. The two
 		// turn-effect events are caught and do nothing here.
-		modelBattleStatus.script.OnEvent += et =>{
+		modelBattleStatus.script.OnEvent += event_type =>{
 					//分岐の間引き
-				if (et == ScriptStatus.EventType.HideEmptyChoices)
+				if (event_type == ScriptStatus.EventType.HideEmptyChoices)
 					ChangeChoices(modelBattleStatus.script.choices);
 					//守る系のスキルを使った時
-				else if (et == ScriptStatus.EventType.ShowCharacterTurnEffect){
-				} else if (et == ScriptStatus.EventType.ShowEnemyTurnEffect){
+				else if (event_type == ScriptStatus.EventType.ShowCharacterTurnEffect){
+				} else if (event_type == ScriptStatus.EventType.ShowEnemyTurnEffect){
 				}
 			};
 			//スキル発動時のエフェクトIDの受け取り
@@ -306,11 +306,11 @@ public class TalkManager : MonoBehaviour
 	public void EnableHighlightAnswer( int choise ){
 		// talkStatus becomes title case, for example COMMAND -> "command" -> "Command". This
 		// matches the child names used by changeObjAnswerStatus.
-		String st = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(talkStatus.ToString().ToLower() );
+		String layer = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(talkStatus.ToString().ToLower() );
 		//回答のForarden.picを動かす
-		Answer1.scrAnswer.EnableDeactivate(choise, st);
-		Answer2.scrAnswer.EnableDeactivate(choise, st);
-		Answer3.scrAnswer.EnableDeactivate(choise, st);
+		Answer1.scrAnswer.EnableDeactivate(choise, layer);
+		Answer2.scrAnswer.EnableDeactivate(choise, layer);
+		Answer3.scrAnswer.EnableDeactivate(choise, layer);
 
 	}
 	
@@ -455,8 +455,8 @@ public class TalkManager : MonoBehaviour
 	//トークセッションが変更されたとき
 	void OnTalkSessionChange(int session)
 	{
-		var v = modelBattleStatus.script.entry_element_id;
-		Debug.Log("現在会話: " + v.entry_id + " - " + v.element_id.ToString());
+		var entry_element_id = modelBattleStatus.script.entry_element_id;
+		Debug.Log("現在会話: " + entry_element_id.entry_id + " - " + entry_element_id.element_id.ToString());
 		// The text is cleared on a session change so that old dialogue does not carry over.
 		CharaTalk.text = string.Empty;
 	}
